@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public sealed class LocaleDetectBridge : MonoBehaviour
+{
+	public static bool isChinese()
+	{
+		return false;
+	}
+}
