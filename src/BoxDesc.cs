@@ -66,7 +66,8 @@ public class BoxDesc
 	public enum BoxType
 	{
 		Slide,
-		Jump
+		Jump,
+		Deco
 	}
 	
 

@@ -299,7 +299,7 @@ public class MainLogic : MonoBehaviour
         get { return instance.achievements; }
     }
 
-    public void execute(Command command, object arguments)
+    public void execute(Command command, object arguments = null)
     {
         cmdMngr.execute(command, arguments);
     }

@@ -11,7 +11,7 @@ public class SelectSardineButton : GUIButton {
 	public GUITexture frameImage = null;
 	public GUITexture[] images = null;
 	public GUIText[] labels = null;
-	public CurrencyTier tier = CurrencyTier.Tier1;
+	public CurrencyTier tier = CurrencyTier.SardineTier1;
 
 	public Color upColor;
 	public Color downColor;

@@ -102,7 +102,7 @@ public class TitleControl : MonoBehaviour
     public static Dratetix.EventManager Events { get { return instance == null ? null : instance.eventMngr; } }
 
     // Execute a known command with name and optional arguments
-    public void execute( Command command, object args )
+    public void execute( Command command, object args = null )
     {
         this.cmdMngr.execute( command, args );
     }

@@ -57,7 +57,7 @@ public sealed class ContinueCountDown : MonoBehaviour {
 	/// idx is unused. The indicator to spend comes from MainLogic's continue index, read after the
 	/// cost is consumed.
 	/// </summary>
-	public void spendUsage(int idx) {
+	public void spendUsage(int idx = 0) {
 		MainLogic.getInstance().execute(Command.ConsumeSardine,
 		                                MainLogic.getInstance().getContinueCost());
 		// The state is set to Spending so Update stops the countdown. The indicator's own

@@ -71,7 +71,7 @@ namespace Dratetix
 			}
 		}
 		
-		public void trigger(EventName name, object sender, object args)
+		public void trigger(EventName name, object sender = null, object args = null)
 		{
 			if (handlers.ContainsKey(name))
 			{

@@ -2,6 +2,19 @@ using UnityEngine;
 using UnionAssets.FLE;
 
 namespace Dratetix {
+	/// <summary>
+	/// An ads back end: interstitials, rewarded videos and a banner.
+	/// </summary>
+	public interface IAdsControl {
+		void initialize(string ad_id);
+		void loadAds();
+		void showAds();
+		void showRewardAds();
+		void showBanner();
+		void hideBanner();
+		bool AdsLoaded { get; }
+	}
+
 	public class AndroidAdsControl : SingletonBase<AndroidAdsControl>, IAdsControl {
 		bool initialized;
 		bool loaded;

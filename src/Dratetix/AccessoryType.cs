@@ -1,0 +1,8 @@
+namespace Dratetix {
+	/// <summary>
+	/// Kinds of accessory; parsed by name from accessory_desc.
+	/// </summary>
+	public enum AccessoryType {
+		Hat
+	}
+}

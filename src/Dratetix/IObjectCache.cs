@@ -1,0 +1,7 @@
+namespace Dratetix {
+	/// <summary>
+	/// A pool of ICachable objects.
+	/// </summary>
+	public interface IObjectCache {
+	}
+}

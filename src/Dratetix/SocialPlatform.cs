@@ -1,0 +1,7 @@
+namespace Dratetix {
+	/// <summary>
+	/// Platforms that ISocialControl.post shares to.
+	/// </summary>
+	public enum SocialPlatform {
+	}
+}
