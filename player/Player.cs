@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The engine host's part: loads a scene, runs frames of 1/60 s and turns typed commands into
+/// pointer, key and contact input; prints the screen as text.
+/// </summary>
+public class Player {
+	public const float frame = 1.0f / 60.0f;
+
+	public Player(int level) {
+		Engine.reset();
+		Engine.sceneBuilder = Scenes.build;
+		Engine.loadLevel(level);
+	}
+
+	public static int Main(string[] args) {
+		int level = args.Length > 0 ? int.Parse(args[0]) : 0;
+		Player player = new Player(level);
+		Console.WriteLine(player.run("wait 3"));
+		string line;
+		while(!Application.quitRequested && (line = Console.ReadLine()) != null) {
+			if(line.Trim() == "quit") {
+				break;
+			}
+			Console.WriteLine(player.run(line));
+		}
+		return 0;
+	}
+
+	public void wait(float seconds) {
+		for(int i = 0; i < Mathf.RoundToInt(seconds / frame) && !Application.quitRequested; ++i) {
+			Engine.step(frame);
+		}
+	}
+
+	public GameObject find(string name) {
+		foreach(GameObject go in Engine.all()) {
+			if(go.name == name && go.activeInHierarchy) {
+				return go;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>Runs one command line and returns what the player prints.</summary>
+	public string run(string line) {
+		string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if(words.Length == 0) {
+			return "";
+		}
+		try {
+			string error = command(words);
+			if(error != null) {
+				return error;
+			}
+		}
+		catch(Exception e) {
+			return "error: " + e;
+		}
+		return screen();
+	}
+
+	string command(string[] w) {
+		switch(w[0]) {
+			case "click":
+				if(w.Length < 2) return "usage: click NAME";
+				return click(w[1]);
+			case "press":
+				Engine.pointerTarget = null;
+				Input.mousePosition = new Vector3(Screen.width / 2.0f, Screen.height / 2.0f, 0);
+				Input.press();
+				wait(frame);
+				return null;
+			case "release":
+				Input.release();
+				wait(frame);
+				return null;
+			case "drag":
+				float dx, dy;
+				if(w.Length < 3 || !float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) || !float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy)) return "usage: drag DX DY";
+				Input.mousePosition += new Vector3(dx, dy, 0);
+				Engine.drag(new Vector2(dx, dy));
+				wait(frame);
+				return null;
+			case "key":
+				if(w.Length < 2 || w[1] != "escape") return "usage: key escape";
+				Input.keyUp(KeyCode.Escape);
+				wait(frame);
+				return null;
+			case "touch":
+			case "enter":
+			case "leave":
+				if(w.Length < 3) return "usage: " + w[0] + " A B";
+				GameObject a = find(w[1]), b = find(w[2]);
+				if(a == null || b == null) return "no object named " + (a == null ? w[1] : w[2]);
+				Engine.contact(a, b, w[0] != "leave");
+				wait(frame);
+				return null;
+			case "wait":
+				float s;
+				if(w.Length < 2 || !float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out s)) return "usage: wait SECONDS";
+				wait(s);
+				return null;
+			case "show":
+				return null;
+			default:
+				return "unknown command: " + w[0] + " (click, press, drag, release, key, touch, enter, leave, wait, show, quit)";
+		}
+	}
+
+	string click(string name) {
+		if(GUI.labels.Contains(name)) {
+			GUI.click(name);
+			wait(frame);
+			return null;
+		}
+		GameObject target = find(name);
+		if(target == null || !clickable(target)) {
+			return "nothing to click named " + name;
+		}
+		Engine.pointerTarget = target;
+		GUITexture texture = target.GetComponent<GUITexture>();
+		Camera cam = Camera.main;
+		if(texture != null) {
+			Input.mousePosition = new Vector3(texture.pixelInset.x + texture.pixelInset.width / 2, texture.pixelInset.y + texture.pixelInset.height / 2, 0);
+		}
+		else if(cam != null && target.GetComponent<Collider>() != null) {
+			Input.mousePosition = cam.WorldToScreenPoint(target.transform.position);
+		}
+		Input.press();
+		wait(frame);
+		Input.release();
+		wait(frame);
+		Engine.pointerTarget = null;
+		return null;
+	}
+
+	static bool clickable(GameObject go) {
+		Button button = go.GetComponent<Button>();
+		if(button != null) {
+			return button.enabled && button.interactable;
+		}
+		return go.GetComponent<GUIButton>() != null || go.GetComponent<ObjectButton>() != null;
+	}
+
+	static bool hidden(GameObject go) {
+		for(Transform t = go.transform; t != null; t = t.parent) {
+			ConfirmDialog dlg = t.GetComponent<ConfirmDialog>();
+			if(dlg != null && !dlg.InModal) {
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>The screen: open dialogs, then each active text and button by name.</summary>
+	public string screen() {
+		StringBuilder texts = new StringBuilder();
+		List<string> buttons = new List<string>();
+		foreach(GameObject go in Engine.all()) {
+			if(!go.activeInHierarchy || hidden(go)) {
+				continue;
+			}
+			ConfirmDialog dlg = go.GetComponent<ConfirmDialog>();
+			if(dlg != null) {
+				texts.Append("[dialog ").Append(go.name).Append("]\n");
+			}
+			Text text = go.GetComponent<Text>();
+			if(text != null && text.enabled && text.text.Length > 0) {
+				texts.Append(go.name).Append(": ").Append(text.text.Replace("\n", " / ")).Append('\n');
+			}
+			GUIText guiText = go.GetComponent<GUIText>();
+			if(guiText != null && guiText.enabled && guiText.text.Length > 0) {
+				texts.Append(go.name).Append(": ").Append(guiText.text.Replace("\n", " / ")).Append('\n');
+			}
+			if(clickable(go)) {
+				buttons.Add(go.name);
+			}
+		}
+		buttons.AddRange(GUI.labels);
+		return texts.ToString() + "buttons: " + string.Join(", ", buttons);
+	}
+}
