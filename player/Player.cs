@@ -47,6 +47,17 @@ public class Player {
 		return null;
 	}
 
+	// Of the objects with this name, the one nearest to the other party of a contact.
+	GameObject nearest(string name, GameObject to) {
+		GameObject best = null;
+		foreach(GameObject go in Engine.all()) {
+			if(go.name == name && go.activeInHierarchy && (best == null || to != null && Vector3.Distance(go.transform.position, to.transform.position) < Vector3.Distance(best.transform.position, to.transform.position))) {
+				best = go;
+			}
+		}
+		return best;
+	}
+
 	/// <summary>Runs one command line and returns what the player prints.</summary>
 	public string run(string line) {
 		string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -96,7 +107,7 @@ public class Player {
 			case "enter":
 			case "leave":
 				if(w.Length < 3) return "usage: " + w[0] + " A B";
-				GameObject a = find(w[1]), b = find(w[2]);
+				GameObject a = find(w[1]), b = nearest(w[2], a);
 				if(a == null || b == null) return "no object named " + (a == null ? w[1] : w[2]);
 				Engine.contact(a, b, w[0] != "leave");
 				wait(frame);

@@ -13,14 +13,19 @@ using UnityEngine.UI;
 static class Scenes {
 	const int uiLayer = 5;
 	static List<GameObject> roots;
+	static List<GameObject> prefabs;
 
 	public static void build(int level) {
 		roots = new List<GameObject>();
+		prefabs = new List<GameObject>();
 		switch(level) {
 			case 0: title(); break;
 			case 1: session(); break;
 			case 2: boxTest(); break;
 			default: superBoxTest(); break;
+		}
+		foreach(GameObject go in prefabs) {
+			Engine.asset(go);
 		}
 		Wiring.wire(roots);
 	}
@@ -81,6 +86,7 @@ static class Scenes {
 			go.AddComponent(t);
 		}
 		roots.Add(go);
+		prefabs.Add(go);
 		return Engine.asset(go);
 	}
 
@@ -98,7 +104,6 @@ static class Scenes {
 	static GameConfig config() {
 		GameConfig c = new GameConfig();
 		c.baseLengthProb = new float[] { 0.2f, 0.2f, 0.2f, 0.2f, 0.2f };
-		c.boxLandSfx = new AudioSource[0];
 		return c;
 	}
 
@@ -290,6 +295,203 @@ static class Scenes {
 	// ---------------------------------------------------------------- session (scene 1)
 
 	static void session() {
+		Camera cam = camera();
+		cam.gameObject.AddComponent<CameraControl>();
+		MainLogic logic = add<MainLogic>("MainLogic", null);
+		logic.config = config();
+		logic.cakePrefab = cake();
+		logic.fruitPrefab = fruit();
+		logic.coursePrefab = prefab("Course", typeof(BoxCollider), typeof(Course));
+		logic.boxPrefab = box();
+		logic.promptPrefab = floatScore("Prompt");
+		logic.scorePrefab = floatScore("FloatScore");
+		logic.effectPrefabs = new[] { effect("Effect0"), effect("Effect1") };
+		logic.mainCamera = cam.GetComponent<CameraControl>();
+		logic.bgGroup = obj("bgGroup", null, typeof(SceneBGUpdate)).GetComponent<SceneBGUpdate>();
+		logic.bgGroup.idxMap = new[] { 0, 1, 2, 3, 4, 5, 6, 7 };
+		logic.cloudGroup = obj("cloudGroup", null, typeof(CloudDecorate));
+		logic.cloudGroup.GetComponent<CloudDecorate>().idxMap = new[] { 0, 1, 2, 3, 4, 5, 6, 7 };
+		logic.cloudGroup.GetComponent<CloudDecorate>().motionTypes = new int[8];
+		AudioSource music = add<AudioSource>("music", null);
+		music.clip = new AudioClip { name = "music", length = 60.0f };
+		logic.playbackControl = music.gameObject.AddComponent<PlaybackControl>();
+		logic.playbackControl.music = music;
+		obj("SnowControl", null, typeof(SnowControl));
+		obj("FireworkControl", null, typeof(FireworkControl));
+		obj("pirateNotice", null, typeof(PirateNotice));
+
+		GameObject kitty = obj("Kitty", null, typeof(Rigidbody), typeof(SphereCollider), typeof(SphereCollider));
+		kitty.tag = "Kitty";
+		obj("catGeo", kitty, typeof(MeshRenderer));
+		obj("anchorHat", kitty);
+		kitty.AddComponent<Animator>();
+		kitty.AddComponent<KittyVisual>();
+		NeoKitty neo = kitty.AddComponent<NeoKitty>();
+		SphereCollider[] colliders = kitty.GetComponents<SphereCollider>();
+		neo.frontCollider = colliders[0];
+		neo.backCollider = colliders[1];
+		neo.soundControl = add<KittySound>("KittySound", kitty);
+		neo.trailEffect = add<KittyEffect>("trailEffect", kitty);
+		neo.startRunForce = 4.5f;
+		neo.endRunForce = 6.0f;
+		neo.chargeTime = 1.0f;
+		neo.smokePrefab = prefab("Smoke");
+		neo.firePrefab = prefab("Fire");
+		neo.batPrefab = prefab("Bat");
+
+		kitty.GetComponent<Rigidbody>().mass = 10.0f;
+		GameObject tutor = obj("TutorialPlayer", null, typeof(TutorialPlayer));
+		tutor.GetComponent<TutorialPlayer>().cat = neo;
+		tutor.GetComponent<TutorialPlayer>().pawAnchors = new Vector3[4];
+		GameObject paw = obj("TouchPaw", null, typeof(TouchPaw));
+		obj("pawTr", paw, typeof(SpriteRenderer));
+		obj("ringTr", paw, typeof(SpriteRenderer));
+		GameObject demo = obj("ControlDemo", null, typeof(ControlDemo));
+		legacy<ConfirmDemoButton>(demo).demoPanel = demo.GetComponent<ControlDemo>();
+
+		GameObject canvas = ui("Canvas", null);
+		logic.canvasTr = (RectTransform)canvas.transform;
+		GameUIListener listener = ui("GameUIListener", canvas).AddComponent<GameUIListener>();
+		TestDriver driver = ui("TestDriver", canvas).AddComponent<TestDriver>();
+		driver.threshold = 0.05f;
+		driver.uiLayer = 1 << uiLayer;
+		driver.deadZoneRef = ui("deadZone", canvas).AddComponent<GUITexture>();
+		driver.deadZoneRef.pixelInset = new Rect(0, Screen.height * 0.85f, Screen.width, Screen.height * 0.15f);
+		GameObject pause = obj("PauseButton", null, typeof(SpriteRenderer), typeof(BoxCollider));
+		pause.layer = uiLayer;
+		pause.tag = "PauseButton";
+		pause.AddComponent<PauseButton>().scrnPosRatio = new Vector2(0.9f, 0.9f);
+		label("scoreText", ui("ScoreDisplay", canvas, typeof(ScoreDisplay)), "");
+		label("HighscoreDisplay", canvas, "").gameObject.AddComponent<HighscoreDisplay>();
+		obj("ComboDisplay", null, typeof(ComboDisplay));
+		GameObject sardines = ui("SardineDisplay", canvas, typeof(SardineDisplay));
+		label("count", sardines, "");
+
+		GameObject lower = ui("lowerGroupObj", canvas, typeof(LowerGroup));
+		LowerGroup lowerGroup = lower.GetComponent<LowerGroup>();
+		lowerGroup.RestartButton = button("buttonRestartClicked", lower, listener.buttonRestartClicked).gameObject;
+		button("buttonMenuClicked", lower, listener.buttonMenuClicked);
+		button("buttonShareClicked", lower, listener.buttonShareClicked);
+		button("buttonLeaderboardClicked", lower, listener.buttonLeaderboardClicked);
+		button("onCaptureTest", lower, listener.onCaptureTest);
+		logic.recordBtn = button("recordBtn", lower, listener.buttonShareClicked).gameObject;
+		listener.unityAdsBtn = lowerGroup.unityAdsButton = button("onShowUnityAds", lower, listener.onShowUnityAds);
+		listener.removeAdsBtn = lowerGroup.removeAdsButton = button("onPurchaseAdsRemoval", lower, listener.onPurchaseAdsRemoval);
+		logic.removeAdsButton = listener.removeAdsBtn.gameObject;
+		logic.removeAdsPrice = label("removeAdsPrice", listener.removeAdsBtn.gameObject, "");
+
+		GameObject countdown = ui("continueDlg", canvas, typeof(CountdownGroup));
+		CountdownGroup timer = countdown.GetComponent<CountdownGroup>();
+		logic.continueDlg = listener.timer = timer;
+		timer.indicators = new ContinueIndicator[3];
+		for(int i = 0; i < 3; ++i) {
+			timer.indicators[i] = ui("indicator" + (i + 1), countdown, typeof(Image)).AddComponent<ContinueIndicator>();
+			timer.indicators[i].timer = timer;
+		}
+		timer.continueBtn = button("continueBtn", countdown, () => { listener.buttonContinueClicked(); timer.spendUsage(0); });
+		timer.skipBtnObj = button("skipBtn", countdown, listener.buttonCancelClicked).gameObject;
+		label("costText", countdown, "");
+		timer.noSardineDlg = listener.noSardineDlg = dialog("noSardineDlg", canvas, 0, listener.onConfirmDialog, listener.onCancelDialog);
+		button("noSardineDlgWatchAd", listener.noSardineDlg.gameObject, () => listener.onConfirmDialogMiddle(0));
+		logic.awardDlg = dialog("awardDlg", canvas, 1, listener.onConfirmDialog, null);
+		logic.awardCountText = label("awardCountText", logic.awardDlg.gameObject, "");
+		listener.cantPurchaseDlg = dialog("cantPurchaseDlg", canvas, 2, listener.onConfirmDialog, null);
+		driver.promptDlg = listener.cantPurchaseDlg;
+
+		GameObject sardinePanel = ui("sardinePanelObj", canvas, typeof(SardinePanelGroup));
+		SardinePanelGroup group = listener.sardinePanel = sardinePanel.GetComponent<SardinePanelGroup>();
+		listener.sardinePanelObj = sardinePanel;
+		group.tiers = new[] { CurrencyTier.SardineTier1, CurrencyTier.SardineTier2, CurrencyTier.SardineTier3 };
+		group.priceList = new string[3];
+		group.selectFrames = new GameObject[3];
+		group.priceTags = new Text[3];
+		for(int i = 0; i < 3; ++i) {
+			int tier = i;
+			button("selectSardine" + (i + 1), sardinePanel, () => group.selectSardineButton(tier));
+			group.selectFrames[i] = ui("selectFrame" + (i + 1), sardinePanel);
+			group.priceTags[i] = label("priceTag" + (i + 1), sardinePanel, "");
+		}
+		button("purchaseSardine", sardinePanel, listener.purchaseSardine);
+		button("closeSardinePanel", sardinePanel, listener.toggleSardinePanel);
+		sardinePanel.SetActive(false);
+
+		GameObject legacyUI = obj("LegacyUI", null);
+		GameObject lowerDisplay = obj("LowerDisplay", legacyUI, typeof(LowerDisplay));
+		LowerDisplay display = lowerDisplay.GetComponent<LowerDisplay>();
+		display.restartBtn = legacy<RestartButton>(lowerDisplay);
+		display.restartButton = display.restartBtn.gameObject;
+		display.resumeBtn = legacy<ResumeButton>(lowerDisplay);
+		display.resumeButton = display.resumeBtn.gameObject;
+		legacy<TitleButton>(legacyUI);
+		legacy<PlayVideoButton>(legacyUI);
+		legacy<ShareButton>(legacyUI);
+		legacy<LeaderboardButton>(legacyUI);
+		legacy<GUIButton>(legacyUI).isAdsTrigger = true;
+		GameObject countDown = obj("ContinueCountDown", legacyUI, typeof(ContinueCountDown));
+		ContinueCountDown legacyTimer = countDown.GetComponent<ContinueCountDown>();
+		legacyTimer.indicators = new ContinueIndicator[0];
+		legacyTimer.continueBtn = legacy<ContinueButton>(countDown);
+		legacyTimer.continueBtn.timer = legacyTimer;
+		legacy<SkipContinueButton>(countDown).timer = legacyTimer;
+		legacy<DlgOkButton>(legacyUI).dlgId = 1;
+		legacy<ToggleSardinePanelButton>(legacyUI).panelRef = sardinePanel;
+		legacy<SardinePanelOKButton>(legacyUI);
+		legacy<SelectSardineButton>(legacyUI).sardinePanelGroup = group;
+		legacy<PurchaseSardineButton>(legacyUI).sardinePanelGroup = group;
+	}
+
+	static GameObject cake() {
+		GameObject go = prefab("Cake", typeof(BoxCollider), typeof(Cake));
+		go.tag = "Cake";
+		go.layer = 8;
+		go.GetComponent<BoxCollider>().size = new Vector3(3, 1, 3);
+		go.GetComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
+		go.GetComponent<Cake>().acceleration = new Vector3(0, 20, 0);
+		obj("modelObj", go, typeof(MeshRenderer));
+		return go;
+	}
+
+	static GameObject fruit() {
+		GameObject go = prefab("Fruit", typeof(SphereCollider));
+		go.GetComponent<SphereCollider>().isTrigger = true;
+		Fruit f = go.AddComponent<Fruit>();
+		f.downAnchors = new Transform[2];
+		f.pickupObj = prefab("Pickup");
+		return go;
+	}
+
+	static GameObject box() {
+		GameObject go = prefab("Box", typeof(Rigidbody), typeof(BoxCollider));
+		go.tag = "Box";
+		SuperBox box = go.AddComponent<SuperBox>();
+		box.topTrigger = trigger<BoxTopTrigger>("topTrigger", go);
+		box.basketTopTrigger = trigger<BoxTopTrigger>("basketTopTrigger", go);
+		box.frontTrigger = trigger<BoxFrontTrigger>("frontTrigger", go);
+		box.backTrigger = trigger<BoxBackTrigger>("backTrigger", go);
+		box.bottomCollider = trigger<BoxBottomTrigger>("bottomCollider", go);
+		box.flapGroups = new GameObject[0];
+		box.wingAnims = new[] { obj("wing", go, typeof(Animator)).GetComponent<Animator>() };
+		return go;
+	}
+
+	static T trigger<T>(string name, GameObject parent) where T : Component {
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		return go.AddComponent<T>();
+	}
+
+	static GameObject floatScore(string name) {
+		GameObject go = prefab(name, typeof(RectTransform), typeof(Text), typeof(Outline));
+		FloatScore score = go.AddComponent<FloatScore>();
+		score.label = go.GetComponent<Text>();
+		score.effect = go.GetComponent<Outline>();
+		return go;
+	}
+
+	static KittyEffect effect(string name) {
+		GameObject go = prefab(name, typeof(ParticleSystem), typeof(TrailRenderer));
+		return go.AddComponent<KittyEffect>();
 	}
 
 	// ---------------------------------------------------------------- box tests (scenes 2, 3)

@@ -129,7 +129,11 @@ static class Wiring {
 		}
 		GameObject named = find(name, owner);
 		if(type == typeof(GameObject)) {
-			return named ?? child(owner, name, queue);
+			if(named == null) {
+				named = child(owner, name, queue);
+				named.AddComponent<MeshRenderer>();
+			}
+			return named;
 		}
 		if(named != null) {
 			Component c = named.GetComponent(type);

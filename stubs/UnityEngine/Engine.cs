@@ -139,8 +139,31 @@ namespace UnityEngine {
 			Collider cb = b.GetComponent<Collider>();
 			bool trigger = (ca != null && ca.isTrigger) || (cb != null && cb.isTrigger);
 			string method = (trigger ? "OnTrigger" : "OnCollision") + (begin ? "Enter" : "Exit");
+			if(!trigger) {
+				rest(a.GetComponent<Rigidbody>(), b, cb, begin);
+				rest(b.GetComponent<Rigidbody>(), a, ca, begin);
+			}
 			a.SendMessage(method, trigger ? (object)cb : new Collision(cb));
 			b.SendMessage(method, trigger ? (object)ca : new Collision(ca));
+		}
+
+		// A body that touches another rests on its top until the contact ends.
+		static void rest(Rigidbody body, GameObject other, Collider collider, bool begin) {
+			if(body == null || body.isKinematic || collider == null) {
+				return;
+			}
+			if(!begin) {
+				body.supports.Remove(collider);
+				return;
+			}
+			body.supports.Add(collider);
+			body.supportHeight = other.transform.position.y;
+			Vector3 p = body.transform.position;
+			p.y = body.supportHeight;
+			body.transform.position = p;
+			if(body.velocity.y < 0) {
+				body.velocity.y = 0;
+			}
 		}
 
 		/// <summary>A drag of the pointer: IDragHandler on the pointer's object, else on every one.</summary>

@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine's physics: rigid bodies that keep their velocity, take forces and
-// move under gravity in the fixed step; colliders as state; no collision detection (the host
-// reports contacts through Engine.contact); a ray cast hits the object the pointer is on when the
-// ray comes from the camera through the pointer. Not Unity's code.
+// move under gravity in the fixed step. No collision detection: the host reports contacts
+// through Engine.contact, and a body rests on what it touches, with friction, until the contact
+// ends. A ray from the camera through the pointer hits the object the pointer is on; other rays
+// are tested against the colliders' bounds. Not Unity's code.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum ForceMode {
@@ -35,6 +37,9 @@ namespace UnityEngine {
 		public float mass = 1.0f;
 		public RigidbodyConstraints constraints;
 		bool sleeping;
+		internal List<Collider> supports = new List<Collider>();
+		internal float supportHeight;
+		const float friction = 0.6f;
 
 		public Vector3 position {
 			get { return transform.position; }
@@ -61,7 +66,7 @@ namespace UnityEngine {
 		}
 
 		public bool IsSleeping() {
-			return sleeping;
+			return sleeping || (supports.Count > 0 && velocity.sqrMagnitude < 1e-6f);
 		}
 
 		public void Sleep() {
@@ -91,7 +96,23 @@ namespace UnityEngine {
 			if(frozen(RigidbodyConstraints.FreezeRotationX)) angularVelocity.x = 0;
 			if(frozen(RigidbodyConstraints.FreezeRotationY)) angularVelocity.y = 0;
 			if(frozen(RigidbodyConstraints.FreezeRotationZ)) angularVelocity.z = 0;
-			transform.position += velocity * dt;
+			supports.RemoveAll(c => c == null || !c.gameObject.activeInHierarchy);
+			if(supports.Count > 0) {
+				Vector3 flat = new Vector3(velocity.x, 0, velocity.z);
+				float speed = flat.magnitude;
+				float slowed = Mathf.Max(0.0f, speed - friction * Mathf.Abs(Physics.gravity.y) * dt);
+				if(speed > 0.0f) {
+					flat = flat * (slowed / speed);
+					velocity.x = flat.x;
+					velocity.z = flat.z;
+				}
+			}
+			Vector3 next = transform.position + velocity * dt;
+			if(supports.Count > 0 && velocity.y < 0 && next.y <= supportHeight) {
+				velocity.y = 0;
+				next.y = supportHeight;
+			}
+			transform.position = next;
 			if(angularVelocity.sqrMagnitude > 0) {
 				transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
 			}
@@ -101,16 +122,36 @@ namespace UnityEngine {
 	public class Collider : Component {
 		public bool isTrigger;
 		public bool enabled = true;
+
+		internal virtual void bounds(out Vector3 min, out Vector3 max) {
+			min = max = transform.position;
+		}
 	}
 
 	public class BoxCollider : Collider {
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
+
+		internal override void bounds(out Vector3 min, out Vector3 max) {
+			Vector3 s = transform.lossyScale;
+			Vector3 half = new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)) / 2.0f;
+			Vector3 c = transform.TransformPoint(center);
+			min = c - half;
+			max = c + half;
+		}
 	}
 
 	public class SphereCollider : Collider {
 		public Vector3 center;
 		public float radius = 0.5f;
+
+		internal override void bounds(out Vector3 min, out Vector3 max) {
+			Vector3 s = transform.lossyScale;
+			float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			Vector3 c = transform.TransformPoint(center);
+			min = c - Vector3.one * r;
+			max = c + Vector3.one * r;
+		}
 	}
 
 	public class Collision {
@@ -156,8 +197,54 @@ namespace UnityEngine {
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
 			hitInfo = new RaycastHit();
+			if(ray.fromPointer) {
+				return pointerHit(ray, ref hitInfo, layerMask);
+			}
+			// Other rays are tested against the colliders' axis-aligned bounds.
+			bool hit = false;
+			foreach(Collider c in Engine.live<Collider>()) {
+				if(!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) {
+					continue;
+				}
+				Vector3 min, max;
+				c.bounds(out min, out max);
+				float distance;
+				if(slab(ray, min, max, out distance) && distance <= maxDistance && (!hit || distance < hitInfo.distance)) {
+					hit = true;
+					hitInfo.collider = c;
+					hitInfo.distance = distance;
+					hitInfo.point = ray.origin + ray.direction * distance;
+				}
+			}
+			return hit;
+		}
+
+		static bool slab(Ray ray, Vector3 min, Vector3 max, out float distance) {
+			float near = 0.0f;
+			float far = float.PositiveInfinity;
+			distance = 0.0f;
+			for(int i = 0; i < 3; ++i) {
+				if(Mathf.Abs(ray.direction[i]) < 1e-8f) {
+					if(ray.origin[i] < min[i] || ray.origin[i] > max[i]) {
+						return false;
+					}
+					continue;
+				}
+				float t1 = (min[i] - ray.origin[i]) / ray.direction[i];
+				float t2 = (max[i] - ray.origin[i]) / ray.direction[i];
+				near = Mathf.Max(near, Mathf.Min(t1, t2));
+				far = Mathf.Min(far, Mathf.Max(t1, t2));
+				if(near > far) {
+					return false;
+				}
+			}
+			distance = near;
+			return true;
+		}
+
+		static bool pointerHit(Ray ray, ref RaycastHit hitInfo, int layerMask) {
 			GameObject target = Engine.pointerTarget;
-			if(!ray.fromPointer || target == null || !target.activeInHierarchy || (layerMask & (1 << target.layer)) == 0) {
+			if(target == null || !target.activeInHierarchy || (layerMask & (1 << target.layer)) == 0) {
 				return false;
 			}
 			Collider c = target.GetComponent<Collider>();
