@@ -101,6 +101,17 @@ static class Scenes {
 		return dlg;
 	}
 
+	static PirateNotice pirateNotice() {
+		PirateNotice notice = add<PirateNotice>("pirateNotice", null);
+		notice.pirate = add<GUIText>("pirate", notice.gameObject);
+		notice.pirate.text = "This copy of the game is not genuine.";
+		notice.download = add<GUIText>("download", notice.gameObject);
+		notice.download.text = "Please download the game from its store.";
+		notice.copyright = add<GUIText>("copyright", notice.gameObject);
+		notice.copyright.text = "All rights reserved.";
+		return notice;
+	}
+
 	static GameConfig config() {
 		GameConfig c = new GameConfig();
 		c.baseLengthProb = new float[] { 0.2f, 0.2f, 0.2f, 0.2f, 0.2f };
@@ -277,7 +288,7 @@ static class Scenes {
 		legacy<DlgConfirmButton>(legacyUI).dlgId = 5;
 		legacy<DlgCancelButton>(legacyUI).dlgId = 5;
 
-		obj("pirateNotice", null, typeof(PirateNotice));
+		pirateNotice();
 		obj("KittyGripping", canvas, typeof(KittyGripping));
 		AudioSource music = add<AudioSource>("themeMusic", null);
 		music.loop = true;
@@ -318,7 +329,7 @@ static class Scenes {
 		logic.playbackControl.music = music;
 		obj("SnowControl", null, typeof(SnowControl));
 		obj("FireworkControl", null, typeof(FireworkControl));
-		obj("pirateNotice", null, typeof(PirateNotice));
+		pirateNotice();
 
 		GameObject kitty = obj("Kitty", null, typeof(Rigidbody), typeof(SphereCollider), typeof(SphereCollider));
 		kitty.tag = "Kitty";

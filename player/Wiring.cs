@@ -91,7 +91,7 @@ static class Wiring {
 						f.SetValue(target, resolve(type, f.Name, owner, queue));
 					}
 				}
-				else if(type.IsClass && type.IsSerializable && type.Assembly == scripts) {
+				else if(type.IsClass && type.GetCustomAttribute<SerializableAttribute>() != null && type.Assembly == scripts) {
 					if(value == null && type.GetConstructor(Type.EmptyTypes) != null) {
 						value = Activator.CreateInstance(type);
 						f.SetValue(target, value);

@@ -45,6 +45,7 @@ namespace UnityEngine {
 			PlayerPrefs.reload();
 			Resources.prefabs.Clear();
 			Application.loadedLevel = 0;
+			Application.quitRequested = false;
 		}
 
 		internal static List<GameObject> sceneObjects() {
