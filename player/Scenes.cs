@@ -10,12 +10,15 @@ using UnityEngine.UI;
 /// hold in their fields or carry a job's entry, with blank placeholders for art and sound. Scene
 /// 0 is the title, 1 the session, 2 and 3 the two box-test screens.
 /// </summary>
-static class Scenes {
+public static class Scenes {
 	const int uiLayer = 5;
+
+	/// <summary>The address that the connection test pings: this machine.</summary>
+	public static string pingAddress = "127.0.0.1";
 	static List<GameObject> roots;
 	static List<GameObject> prefabs;
 
-	public static void build(int level) {
+	internal static void build(int level) {
 		roots = new List<GameObject>();
 		prefabs = new List<GameObject>();
 		switch(level) {
@@ -151,7 +154,7 @@ static class Scenes {
 		control.purchaseProperties = new[] { PropertyName.PartyHatPurchased, PropertyName.TopHatPurchased };
 		control.propertyAccessoryIds = new[] { 2, 3 };
 		ConnTest conn = control.gameObject.AddComponent<ConnTest>();
-		conn.testIP = "127.0.0.1";
+		conn.testIP = pingAddress;
 		conn.forTitle = true;
 		control.connTest = conn;
 		obj("TitleUI", null, typeof(TitleUI));

@@ -56,6 +56,7 @@ public class CameraControl : MonoBehaviour {
 		// A 3 by 3 square centred on the origin; must match the rectangle built in initialize.
 		bounds = new Rect(-1.5f, -1.5f, 3, 3);
         pivotTr.position = pivotPos;
+        transform.localPosition = originPos;
         state = State.InPosition;
     }
 

@@ -4,6 +4,6 @@ public sealed class LocaleDetectBridge : MonoBehaviour
 {
 	public static bool isChinese()
 	{
-		return false;
+		return Application.systemLanguage == SystemLanguage.Chinese;
 	}
 }

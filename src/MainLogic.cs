@@ -595,6 +595,7 @@ public class MainLogic : MonoBehaviour
         achievements.registerEvents();
 
         PersistentSingleton<SardinePool>.Instance.initialize();
+        PersistentSingleton<ContinueTracking>.Instance.initialize();
 
         allocateAdsRemover();
         initGameServiceController();
@@ -2147,7 +2148,10 @@ public class MainLogic : MonoBehaviour
                 // A skipped or failed continue ad restarts the continue countdown instead of
                 // granting the continue.
                 if (this.showingContinueAds)
+                {
+                    this.showingContinueAds = false;
                     this.continueDlg.countDown(null, null);
+                }
                 break;
         }
     }

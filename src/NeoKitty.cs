@@ -577,23 +577,23 @@ public class NeoKitty : MonoBehaviour {
 			
 			switch(directIdx){
 			case 0:
-				// The angular velocity component is picked by directIdx; for direction 2 the sign
-				// of a forward flip is reversed.
-				if(rigidbody.angularVelocity[directIdx] > 0){
+				// The angular velocity component is the axis of the direction; for direction 2 the
+				// sign of a forward flip is reversed.
+				if(rigidbody.angularVelocity[getAngleIndex(directIdx)] > 0){
 					fwdAmount = rotAmount;
 				}else{
 					bakAmount = rotAmount;
 				}
 				break;
 			case 1:
-				if(rigidbody.angularVelocity[directIdx] > 0){
+				if(rigidbody.angularVelocity[getAngleIndex(directIdx)] > 0){
 					fwdAmount = rotAmount;
 				}else{
 					bakAmount = rotAmount;
 				}
 				break;
 			case 2:
-				if(rigidbody.angularVelocity[directIdx] < 0){
+				if(rigidbody.angularVelocity[getAngleIndex(directIdx)] < 0){
 					fwdAmount = rotAmount;
 				}else{
 					bakAmount = rotAmount;

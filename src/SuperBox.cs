@@ -468,6 +468,7 @@ public class SuperBox : MonoBehaviour, ICachable
 	
 	private void onFallOnKitty(object sender, object args)
 	{
+		if (args != (object)this) return;
 		jump();
 	}
 	
@@ -477,6 +478,7 @@ public class SuperBox : MonoBehaviour, ICachable
 	/// </summary>
 	private void onSlideIntoBox(object sender, object args)
 	{
+		if (args != (object)this) return;
 		NeoKitty cat = (NeoKitty)sender;
 
 		rigidbody.velocity = Vector3.zero;
@@ -495,6 +497,7 @@ public class SuperBox : MonoBehaviour, ICachable
 	
 	private void onFallIntoBox(object sender, object args)
 	{
+		if (args != (object)this) return;
 		canJump = false;
 	}
 }

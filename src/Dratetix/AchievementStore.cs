@@ -116,10 +116,8 @@ namespace Dratetix {
 		}
 
 		public void registerEvents() {
-			if(!eventRegistered) {
-				MainLogic.Events.register(EventName.AchievementUnlocked, activate);
-				eventRegistered = true;
-			}
+			MainLogic.Events.register(EventName.AchievementUnlocked, activate);
+			eventRegistered = true;
 		}
 
 		public void registerAchievementIds(IGameServiceControl service) {
@@ -263,7 +261,7 @@ namespace Dratetix {
 			string service_id = ach.children[2].content;
 			AchievementType type = (AchievementType)Enum.Parse(typeof(AchievementType), ach.children[3].content);
 							
-			newAch = new Achievement(achievementNum, service_id, name, type);
+			newAch = new Achievement(achievementNum, name, service_id, type);
 			achievementNum++;
 			achievements.Add(newAch);
 			// Only the exact text "1" marks an achievement as accumulative.
@@ -364,10 +362,6 @@ namespace Dratetix {
 		protected bool unlocked;
 		protected bool activated = true;
 
-		/// <summary>
-		/// The parameter order is name, then service id, while readAchievements passes service_id
-		/// second; the two values land in each other's fields.
-		/// </summary>
 		public Achievement(int id, string name, string service_id, AchievementType type) {
 			this.id = id;
 			dependantId = -1;

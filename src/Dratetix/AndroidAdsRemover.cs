@@ -166,7 +166,14 @@ namespace Dratetix
 		{
 			if (purchase.SKU == REMOVE_ADS_ID)
 			{
-				TitleControl.getInstance().execute(Command.DisableAds, null);
+				if (TitleControl.Events != null)
+				{
+					TitleControl.getInstance().execute(Command.DisableAds, null);
+				}
+				else if (MainLogic.Events != null)
+				{
+					MainLogic.getInstance().execute(Command.DisableAds, null);
+				}
 			}
             else
             {

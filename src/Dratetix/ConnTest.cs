@@ -12,22 +12,17 @@ namespace Dratetix
 		float _time = 0.0f;
 		
 		/// <summary>
-		/// Reports a connection without pinging.
+		/// Starts a ping of testIP; Update reports the result, or no connection after timeout.
 		/// </summary>
 		public void check()	{
-			if(forTitle) {
-				TitleControl.Events.trigger(EventName.ConnectionCheckEnd, this, true);
-			}
-			else {
-				MainLogic.Events.trigger(EventName.ConnectionCheckEnd, this, true);
-			}
+			_ping = new Ping(testIP);
+			_time = 0.0f;
+			checking = true;
 		}
 		void Update()
 		{
 			if (checking)
 			{
-				// Nothing in this class sets checking or _ping, so callers must set both; _time is
-				// never reset, so a later check can time out at once.
 				if (_ping.isDone)
 				{
 					connected = true;

@@ -46,6 +46,8 @@ namespace Dratetix
             MainLogic.Events.register(EventName.GameOver, onGameOver);
             MainLogic.Events.register(EventName.ResetEnd, onResetEnd);
             MainLogic.Events.register(EventName.GameResurrected, onResetEnd);
+            MainLogic.Events.register(EventName.GamePaused, onGamePaused);
+            MainLogic.Events.register(EventName.GameResumed, onGameResumed);
         }
 
         void onGameOver(object sender, object args)

@@ -48,8 +48,6 @@ namespace UnityEngine {
 
 	public enum SystemLanguage {
 		Chinese,
-		ChineseSimplified,
-		ChineseTraditional,
 		English,
 		French,
 		German,
@@ -93,8 +91,7 @@ namespace UnityEngine {
 			get {
 				CultureInfo culture = CultureInfo.CurrentUICulture;
 				switch(culture.TwoLetterISOLanguageName) {
-					case "zh":
-						return culture.Name.Contains("Hant") || culture.Name.EndsWith("TW") || culture.Name.EndsWith("HK") ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+					case "zh": return SystemLanguage.Chinese;
 					case "en": return SystemLanguage.English;
 					case "fr": return SystemLanguage.French;
 					case "de": return SystemLanguage.German;
@@ -358,16 +355,21 @@ namespace UnityEngine {
 		}
 	}
 
-	/// <summary>A real ping of the address; isDone once it has answered.</summary>
+	/// <summary>A real ping of the address; isDone once it has answered. A bad address never answers.</summary>
 	public sealed class Ping {
 		Task<System.Net.NetworkInformation.PingReply> reply;
 
 		public Ping(string address) {
-			reply = new System.Net.NetworkInformation.Ping().SendPingAsync(address, 5000);
+			try {
+				reply = new System.Net.NetworkInformation.Ping().SendPingAsync(address, 5000);
+			}
+			catch(ArgumentException) {
+				reply = null;
+			}
 		}
 
 		public bool isDone {
-			get { return reply.IsCompleted && !reply.IsFaulted && reply.Result.Status == System.Net.NetworkInformation.IPStatus.Success; }
+			get { return reply != null && reply.IsCompleted && !reply.IsFaulted && reply.Result.Status == System.Net.NetworkInformation.IPStatus.Success; }
 		}
 
 		public int time {
