@@ -127,7 +127,7 @@ public class Player {
 	string click(string name) {
 		if(GUI.labels.Contains(name)) {
 			GUI.click(name);
-			wait(frame);
+			wait(2 * frame);
 			return null;
 		}
 		GameObject target = find(name);

@@ -115,6 +115,15 @@ public static class Scenes {
 		return notice;
 	}
 
+	// The Chinese labels: uGUI texts first, then the pirate notice's legacy texts.
+	static void replacer(GameObject owner, string path, params Text[] texts) {
+		TextReplacerCN replacer = owner.AddComponent<TextReplacerCN>();
+		replacer.path = path;
+		replacer.textList = texts;
+		PirateNotice notice = pirateNotice();
+		replacer.legacyTextList = new[] { notice.pirate, notice.download, notice.copyright };
+	}
+
 	static GameConfig config() {
 		GameConfig c = new GameConfig();
 		c.baseLengthProb = new float[] { 0.2f, 0.2f, 0.2f, 0.2f, 0.2f };
@@ -291,7 +300,7 @@ public static class Scenes {
 		legacy<DlgConfirmButton>(legacyUI).dlgId = 5;
 		legacy<DlgCancelButton>(legacyUI).dlgId = 5;
 
-		pirateNotice();
+		replacer(listener.gameObject, "title_text_cn", canvas.transform.Find("adsRemovedLabel").GetComponent<Text>());
 		obj("KittyGripping", canvas, typeof(KittyGripping));
 		AudioSource music = add<AudioSource>("themeMusic", null);
 		music.loop = true;
@@ -316,7 +325,7 @@ public static class Scenes {
 		logic.cakePrefab = cake();
 		logic.fruitPrefab = fruit();
 		logic.coursePrefab = prefab("Course", typeof(BoxCollider), typeof(Course));
-		logic.boxPrefab = box();
+		logic.boxPrefab = box(true);
 		logic.promptPrefab = floatScore("Prompt");
 		logic.scorePrefab = floatScore("FloatScore");
 		logic.effectPrefabs = new[] { effect("Effect0"), effect("Effect1") };
@@ -332,7 +341,6 @@ public static class Scenes {
 		logic.playbackControl.music = music;
 		obj("SnowControl", null, typeof(SnowControl));
 		obj("FireworkControl", null, typeof(FireworkControl));
-		pirateNotice();
 
 		GameObject kitty = obj("Kitty", null, typeof(Rigidbody), typeof(SphereCollider), typeof(SphereCollider));
 		kitty.tag = "Kitty";
@@ -366,6 +374,7 @@ public static class Scenes {
 		GameObject canvas = ui("Canvas", null);
 		logic.canvasTr = (RectTransform)canvas.transform;
 		GameUIListener listener = ui("GameUIListener", canvas).AddComponent<GameUIListener>();
+		replacer(listener.gameObject, "session_text_cn");
 		TestDriver driver = ui("TestDriver", canvas).AddComponent<TestDriver>();
 		driver.threshold = 0.05f;
 		driver.uiLayer = 1 << uiLayer;
@@ -474,8 +483,8 @@ public static class Scenes {
 		return go;
 	}
 
-	static GameObject box() {
-		GameObject go = prefab("Box", typeof(Rigidbody), typeof(BoxCollider));
+	static GameObject box(bool asset) {
+		GameObject go = asset ? prefab("Box", typeof(Rigidbody), typeof(BoxCollider)) : obj("superBox", null, typeof(Rigidbody), typeof(BoxCollider));
 		go.tag = "Box";
 		SuperBox box = go.AddComponent<SuperBox>();
 		box.topTrigger = trigger<BoxTopTrigger>("topTrigger", go);
@@ -484,7 +493,6 @@ public static class Scenes {
 		box.backTrigger = trigger<BoxBackTrigger>("backTrigger", go);
 		box.bottomCollider = trigger<BoxBottomTrigger>("bottomCollider", go);
 		box.flapGroups = new GameObject[0];
-		box.wingAnims = new[] { obj("wing", go, typeof(Animator)).GetComponent<Animator>() };
 		return go;
 	}
 
@@ -510,9 +518,21 @@ public static class Scenes {
 
 	// ---------------------------------------------------------------- box tests (scenes 2, 3)
 
+	// The editor opens these directly; SuperBox needs the session's MainLogic beside them.
 	static void boxTest() {
+		session();
+		TestControl control = add<TestControl>("TestControl", null);
+		control.superBox = sceneBox();
+		GameObject cat = obj("cat", null, typeof(Rigidbody), typeof(SphereCollider), typeof(TestCat));
+		control.cat = cat.GetComponent<Rigidbody>();
 	}
 
 	static void superBoxTest() {
+		session();
+		add<SuperBoxTest>("SuperBoxTest", null).superBox = sceneBox();
+	}
+
+	static SuperBox sceneBox() {
+		return box(false).GetComponent<SuperBox>();
 	}
 }

@@ -306,9 +306,12 @@ namespace UnityEngine {
 			clicked = null;
 		}
 
+		// A label drawn again is named LABEL#2, LABEL#3, ... by the order of drawing.
 		public static bool Button(Rect position, string text) {
-			drawing.Add(text);
-			return text == clicked;
+			int seen = drawing.FindAll(l => l == text || l.StartsWith(text + "#")).Count;
+			string label = seen == 0 ? text : text + "#" + (seen + 1);
+			drawing.Add(label);
+			return label == clicked;
 		}
 	}
 }
