@@ -21,3 +21,15 @@ static class Game {
 		return player;
 	}
 }
+
+static class Play {
+	/// <summary>Runs the lines in turn and returns the screen after the last.</summary>
+	public static string run(this Player player, params string[] lines) {
+		string screen = "";
+		foreach(string line in lines) {
+			screen = player.run(line);
+			Xunit.Assert.DoesNotContain("error:", screen);
+		}
+		return screen;
+	}
+}
