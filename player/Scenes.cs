@@ -219,7 +219,8 @@ public static class Scenes {
 		label("count", sardines, "");
 
 		GameObject hats = ui("AccessoryUI", canvas);
-		ui("AccessoryNameGroup", hats, typeof(AccessoryNameGroup));
+		GameObject hatName = ui("AccessoryNameGroup", hats, typeof(AccessoryNameGroup));
+		hatName.GetComponent<AccessoryNameGroup>().nameText = label("hatName", hatName, "");
 		GameObject confirm = ui("AccessoryConfirmGroup", hats, typeof(AccessoryConfirmGroup));
 		GameObject confirmGroup = ui("confirmGroup", confirm);
 		button("onConfirmAccessory", confirmGroup, listener.onConfirmAccessory);

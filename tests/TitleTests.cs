@@ -81,3 +81,142 @@ public class TitleTests {
 		Assert.Equal(0, PlayerPrefs.GetInt("Hola_enabled"));
 	}
 }
+
+public class HatTests {
+	static string toHats(Player player) {
+		return player.run("click onConfigAccessory", "wait 2");
+	}
+
+	[Fact]
+	public void BrowsingHatsShowsNamesAndPricesAndCancelKeepsTheHat() {
+		Player player = Game.start(0);
+		string screen = toHats(player);
+		Assert.Contains("hatName: Bow", screen);
+		Assert.Contains("onConfirmAccessory", screen);
+		screen = player.run("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+		Assert.Contains("hatName: PartyHat", screen);
+		Assert.Contains("priceTag: 50", screen);
+		Assert.DoesNotContain("onConfirmAccessory", screen);
+		player.run("click onCancelAccessory", "wait 2");
+		Assert.Equal(0, PlayerPrefs.GetInt("hatAccessory_0"));
+	}
+
+	[Fact]
+	public void ABoughtHatIsConfirmedAndWornInTheSession() {
+		Player player = Game.start(0, ("sardine", 60), ("version", 10404));
+		toHats(player);
+		player.run("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+		string screen = player.run("click onPurchaseAccessory");
+		Assert.Contains("[dialog spendSardineConfirm]", screen);
+		screen = player.run("click spendSardineConfirmOK", "wait 1");
+		Assert.Equal(10, PlayerPrefs.GetInt("sardine"));
+		Assert.Equal(1, PlayerPrefs.GetInt("accessory_2_enabled"));
+		Assert.Contains("onConfirmAccessory", screen);
+		player.run("click onConfirmAccessory", "wait 2");
+		Assert.Equal(2, PlayerPrefs.GetInt("hatAccessory_0"));
+		player.run("click startBtn", "wait 2");
+		Assert.Equal("anchorHat", GameObject.Find("PartyHat(Clone)").transform.parent.name);
+	}
+}
+
+public class ShopTests {
+	[Fact]
+	public void SardinePacksAnswerUnpaidAndGrantNothing() {
+		Player player = Game.start(0);
+		string screen = player.run("click toggleSardinePanel", "click selectSardine2");
+		Assert.Contains("purchaseSardine", screen);
+		player.run("click purchaseSardine", "wait 1");
+		Assert.Equal(25, PlayerPrefs.GetInt("sardine"));
+		Assert.Equal(0, PlayerPrefs.GetInt("product_sardine_tier_2"));
+	}
+
+	[Fact]
+	public void APaidSardinePackIsConsumedAndGranted() {
+		Player player = Game.start(0);
+		AndroidInAppPurchaseManager.markPaid("product_sardine_tier_3");
+		player.run("click toggleSardinePanel", "click selectSardine3", "click purchaseSardine", "wait 1");
+		Assert.Equal(1525, PlayerPrefs.GetInt("sardine"));
+		Assert.Equal(0, PlayerPrefs.GetInt("product_sardine_tier_3"));
+	}
+
+	[Fact]
+	public void AdRemovalAnswersUnpaidAndRestoreFindsNothing() {
+		Player player = Game.start(0);
+		string screen = player.run("click onPurchaseAdsRemoval", "wait 1");
+		Assert.Equal(1, PlayerPrefs.GetInt("hasAds"));
+		screen = player.run("click restoreBtn", "wait 1");
+		Assert.Contains("restoreBtn", screen);
+		Assert.DoesNotContain("adsRemovedLabel", screen);
+		Assert.Equal(1, PlayerPrefs.GetInt("hasAds"));
+	}
+
+	[Fact]
+	public void PaidAdRemovalTurnsAdsOffAndRestoreShowsIt() {
+		Player player = Game.start(0);
+		AndroidInAppPurchaseManager.markPaid("product_remove_ads");
+		player.run("click onPurchaseAdsRemoval", "wait 1");
+		Assert.Equal(0, PlayerPrefs.GetInt("hasAds"));
+		string screen = player.run("click restoreBtn", "wait 1");
+		Assert.Contains("adsRemovedLabel: Ads removed", screen);
+	}
+}
+
+public class SettingsTests {
+	[Fact]
+	public void TogglesAreKeptInPrefs() {
+		Player player = Game.start(0, ("TutorialFlags", 7));
+		string screen = player.run("click toggleSettingPanel");
+		Assert.Contains("ToggleMusicButton", screen);
+		player.run("click ToggleMusicButton", "click ToggleSoundButton", "click ToggleRecordingButton", "click ToggleTutorialButton");
+		Assert.Equal(0, PlayerPrefs.GetInt("UseMusic"));
+		Assert.Equal(0, PlayerPrefs.GetInt("UseSfx"));
+		Assert.Equal(0, PlayerPrefs.GetInt("turnOnRecording"));
+		Assert.Equal(0, PlayerPrefs.GetInt("TutorialFlags") & 0x6);
+		Assert.False(GameObject.Find("themeMusic").GetComponent<AudioSource>().isPlaying);
+		player = new Player(0);
+		player.wait(3);
+		Assert.Equal(0, PlayerPrefs.GetInt("UseMusic"));
+		Assert.False(GameObject.Find("themeMusic").GetComponent<AudioSource>().isPlaying);
+	}
+
+	[Fact]
+	public void TipsCreditsLinkAndQuit() {
+		Player player = Game.start(0);
+		Assert.Contains("onNextTip", player.run("click toggleTipsPanel"));
+		Assert.Equal(1, PlayerPrefs.GetInt("hideToggleTutorialHighlight"));
+		player.run("click onNextTip", "click onPrevTip", "click toggleTipsPanel");
+		string screen = player.run("click toggleCreditPanel", "click onNextCredit");
+		Assert.Contains("onPrevCredit", screen);
+		StringWriter output = new StringWriter();
+		TextWriter old = Console.Out;
+		Console.SetOut(output);
+		try {
+			player.run("click onOpenURL");
+		}
+		finally {
+			Console.SetOut(old);
+		}
+		Assert.Contains("[open url] https://", output.ToString());
+		Assert.Contains("[dialog quitConfirmDlg]", player.run("click onQuitGame"));
+		player.run("click quitConfirmDlgOK");
+		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
+	public void PlayServicesNeverSignIn() {
+		Player player = Game.start(0);
+		StringWriter output = new StringWriter();
+		TextWriter old = Console.Out;
+		Console.SetOut(output);
+		try {
+			player.run("click onShowLeaderboard", "click onShowAchievement", "click GooglePlayButton", "wait 1");
+		}
+		finally {
+			Console.SetOut(old);
+		}
+		Assert.Contains("[play games] not signed in: no leaderboard", output.ToString());
+		Assert.Contains("[play games] not signed in: no achievements", output.ToString());
+		Assert.Equal(1, PlayerPrefs.GetInt("autoConnectPlayService"));
+		Assert.Equal(GPConnectionState.STATE_DISCONNECTED, GooglePlayConnection.state);
+	}
+}
