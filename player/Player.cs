@@ -152,6 +152,13 @@ public class Player {
 	}
 
 	static bool clickable(GameObject go) {
+		// The title's loading masks cover the whole screen.
+		foreach(string mask in new[] { "initMask", "secondMask" }) {
+			GameObject cover = GameObject.Find(mask);
+			if(cover != null && go.transform is RectTransform && !go.transform.IsChildOf(cover.transform)) {
+				return false;
+			}
+		}
 		Button button = go.GetComponent<Button>();
 		if(button != null) {
 			return button.enabled && button.interactable;

@@ -10,6 +10,10 @@ using Xunit;
 /// </summary>
 static class Game {
 	public static Player start(int level, params (string key, int value)[] prefs) {
+		return start(level, 3.0f, prefs);
+	}
+
+	public static Player start(int level, float seconds, params (string key, int value)[] prefs) {
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
 		Engine.reset();
@@ -17,7 +21,7 @@ static class Game {
 			PlayerPrefs.SetInt(key, value);
 		}
 		Player player = new Player(level);
-		player.wait(3.0f);
+		player.wait(seconds);
 		return player;
 	}
 }
@@ -28,8 +32,26 @@ static class Play {
 		string screen = "";
 		foreach(string line in lines) {
 			screen = player.run(line);
-			Xunit.Assert.DoesNotContain("error:", screen);
+			if(screen.StartsWith("error:")) throw new System.Exception(screen);
 		}
 		return screen;
+	}
+}
+
+static class Round {
+	/// <summary>Starts a session with the lessons done and lands the kitty on the first cake.</summary>
+	public static Player land(params (string key, int value)[] prefs) {
+		Player player = Game.start(1, 0.0f, prefs);
+		for(int i = 0; i < 300 && GameObject.Find("Kitty") == null; ++i) {
+			player.wait(Player.frame);
+		}
+		player.run("touch Kitty Cake(Clone)");
+		return player;
+	}
+
+	/// <summary>Lands the box, runs, slides into it and waits for the next course.</summary>
+	public static string intoBox(Player player) {
+		player.run("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.6", "release", "wait 0.2", "enter Kitty backTrigger");
+		return player.run("wait 2.5");
 	}
 }

@@ -71,6 +71,15 @@ namespace UnityEngine {
 			}
 		}
 
+		public bool IsChildOf(Transform parent) {
+			for(Transform t = this; t != null; t = t.parentTr) {
+				if(t == parent) {
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public Transform root {
 			get { return parentTr == null ? this : parentTr.root; }
 		}
