@@ -341,7 +341,11 @@ public static class Scenes {
 		logic.playbackControl = music.gameObject.AddComponent<PlaybackControl>();
 		logic.playbackControl.music = music;
 		obj("SnowControl", null, typeof(SnowControl));
-		obj("FireworkControl", null, typeof(FireworkControl));
+		FireworkControl fireworks = add<FireworkControl>("FireworkControl", null);
+		fireworks.grandEffect = new ParticleEmitter[3];
+		for(int i = 0; i < 3; ++i) {
+			fireworks.grandEffect[i] = obj("grandEffect" + i, fireworks.gameObject, typeof(ParticleEmitter), typeof(AudioSource)).GetComponent<ParticleEmitter>();
+		}
 
 		GameObject kitty = obj("Kitty", null, typeof(Rigidbody), typeof(SphereCollider), typeof(SphereCollider));
 		kitty.tag = "Kitty";

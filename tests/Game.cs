@@ -28,30 +28,31 @@ static class Game {
 
 static class Play {
 	/// <summary>Runs the lines in turn and returns the screen after the last.</summary>
-	public static string run(this Player player, params string[] lines) {
+	public static string play(this Player player, params string[] lines) {
 		string screen = "";
 		foreach(string line in lines) {
 			screen = player.run(line);
-			if(screen.StartsWith("error:")) throw new System.Exception(screen);
+			if(screen.StartsWith("error:") || screen.StartsWith("nothing to click") || screen.StartsWith("no object")) throw new System.Exception(line + ": " + screen);
 		}
 		return screen;
 	}
 }
 
 static class Round {
-	/// <summary>Starts a session with the lessons done and lands the kitty on the first cake.</summary>
+	/// <summary>Starts a session from the title and lands the kitty on the first cake.</summary>
 	public static Player land(params (string key, int value)[] prefs) {
-		Player player = Game.start(1, 0.0f, prefs);
+		Player player = Game.start(0, prefs);
+		player.play("click startBtn", "wait 0.8");
 		for(int i = 0; i < 300 && GameObject.Find("Kitty") == null; ++i) {
 			player.wait(Player.frame);
 		}
-		player.run("touch Kitty Cake(Clone)");
+		player.play("touch Kitty Cake(Clone)");
 		return player;
 	}
 
-	/// <summary>Lands the box, runs, slides into it and waits for the next course.</summary>
+	/// <summary>Lands the box, runs, slides into it and lands on the next course.</summary>
 	public static string intoBox(Player player) {
-		player.run("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.6", "release", "wait 0.2", "enter Kitty backTrigger");
-		return player.run("wait 2.5");
+		player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.6", "release", "wait 0.2", "enter Kitty backTrigger");
+		return player.play("wait 2", "touch Kitty Cake(Clone)", "wait 0.5");
 	}
 }

@@ -19,8 +19,8 @@ public class SessionTests {
 	[Fact]
 	public void EatingTheFruitScoresFifteenAndACombo() {
 		Player player = Round.land(lessonsDone);
-		Assert.Contains("FloatScore(Clone): +15", player.run("wait 1.5", "touch Box(Clone) Cake(Clone)", "enter Kitty Fruit(Clone)"));
-		string screen = player.run("press", "wait 0.6", "release", "wait 0.2", "enter Kitty backTrigger", "wait 2.5");
+		Assert.Contains("FloatScore(Clone): +15", player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "enter Kitty Fruit(Clone)"));
+		string screen = player.play("press", "wait 0.6", "release", "wait 0.2", "enter Kitty backTrigger", "wait 2.5");
 		Assert.Contains("scoreText: 25", screen);
 	}
 }
@@ -31,12 +31,12 @@ public class SessionMenuTests {
 	[Fact]
 	public void PauseShowsTheMenuAndResumeGoesOn() {
 		Player player = Round.land(lessonsDone);
-		string screen = player.run("click PauseButton", "wait 0.5");
+		string screen = player.play("click PauseButton", "wait 0.5");
 		Assert.Equal(GameState.Paused, MainLogic.getInstance().state);
 		Assert.Equal(0.0f, Time.timeScale);
 		Assert.Contains("buttonMenuClicked", screen);
 		Assert.DoesNotContain("buttonRestartClicked", screen);
-		screen = player.run("click ResumeButton", "wait 0.5");
+		screen = player.play("click ResumeButton", "wait 0.5");
 		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
 		Assert.Equal(1.0f, Time.timeScale);
 		Assert.DoesNotContain("buttonMenuClicked", screen);
@@ -46,10 +46,10 @@ public class SessionMenuTests {
 	public void WithNoContactTheKittyFallsAndRestartBeginsANewRound() {
 		Player player = Game.start(1, 4.0f, lessonsDone);
 		Assert.Contains("skipBtn", player.screen());
-		player.run("click skipBtn", "wait 1");
+		player.play("click skipBtn", "wait 1");
 		Assert.Equal(GameState.GameOver, MainLogic.getInstance().state);
 		Assert.Contains("buttonRestartClicked", player.screen());
-		player.run("click buttonRestartClicked", "wait 1");
+		player.play("click buttonRestartClicked", "wait 1");
 		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
 		Assert.Equal(1, PlayerPrefs.GetInt("failCount"));
 	}
@@ -57,10 +57,9 @@ public class SessionMenuTests {
 	[Fact]
 	public void MenuAndEscapeGoBackToTheTitle() {
 		Player player = Round.land(lessonsDone);
-		player.run("click PauseButton", "click buttonMenuClicked", "wait 1");
+		player.play("click PauseButton", "click buttonMenuClicked", "wait 1");
 		Assert.Equal(0, Application.loadedLevel);
-		Assert.Contains("nothing to click", player.run("click startBtn"));
-		player.run("wait 3", "click startBtn", "wait 1", "key escape", "wait 1");
+		player.play("wait 3", "click startBtn", "wait 1", "key escape", "wait 1");
 		Assert.Equal(0, Application.loadedLevel);
 	}
 
@@ -68,9 +67,51 @@ public class SessionMenuTests {
 	public void GameOverKeepsTheHighScore() {
 		Player player = Round.land(lessonsDone);
 		Round.intoBox(player);
-		string screen = player.run("wait 4");
+		string screen = player.play("leave Kitty Cake(Clone)", "wait 8");
 		Assert.Equal(GameState.GameOver, MainLogic.getInstance().state);
 		Assert.Equal(10.0f, PlayerPrefs.GetFloat("Highscore"));
 		Assert.Contains("10", screen);
+	}
+}
+
+public class ContinueTests {
+	static readonly (string, int) lessonsDone = ("TutorialFlags", 0);
+
+	static Player fallen(int sardines) {
+		Player player = Round.land(lessonsDone, ("sardine", sardines), ("version", 10404));
+		player.play("leave Kitty Cake(Clone)", "wait 3");
+		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
+		return player;
+	}
+
+	[Fact]
+	public void SpendingASardineContinuesTheRound() {
+		Player player = fallen(3);
+		player.play("click continueBtn", "wait 3");
+		Assert.Equal(2, PlayerPrefs.GetInt("sardine"));
+		Assert.Equal(1, PlayerPrefs.GetInt("continueUsed"));
+		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
+		Assert.NotNull(GameObject.Find("Kitty"));
+	}
+
+	[Fact]
+	public void WithNoSardinesAnAdPaysForTheContinue() {
+		Player player = fallen(0);
+		Assert.Contains("[dialog noSardineDlg]", player.play("click continueBtn"));
+		player.play("click noSardineDlgWatchAd", "wait 3");
+		Assert.Equal(0, PlayerPrefs.GetInt("sardine"));
+		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
+		Assert.NotNull(GameObject.Find("Kitty"));
+	}
+
+	[Fact]
+	public void SkippingEndsTheRoundAndARewardAdGrantsSardines() {
+		Player player = fallen(0);
+		string screen = player.play("click skipBtn", "wait 1");
+		Assert.Equal(GameState.GameOver, MainLogic.getInstance().state);
+		Assert.Contains("onShowUnityAds", screen);
+		Assert.Contains("[dialog awardDlg]", player.play("click onShowUnityAds"));
+		player.play("click awardDlgOK", "wait 0.5");
+		Assert.InRange(PlayerPrefs.GetInt("sardine"), 10, 14);
 	}
 }

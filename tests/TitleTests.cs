@@ -25,7 +25,7 @@ public class TitleTests {
 			Assert.Contains("reloadSceneBtn", screen);
 			Assert.Equal(0, PlayerPrefs.GetInt("hasConnection"));
 			Scenes.pingAddress = "127.0.0.1";
-			screen = player.run("click noNetworkDlgOK", "wait 3");
+			screen = player.play("click noNetworkDlgOK", "wait 3");
 			Assert.DoesNotContain("noNetworkDlg", screen);
 			Assert.Equal(1, PlayerPrefs.GetInt("hasConnection"));
 		}
@@ -37,7 +37,7 @@ public class TitleTests {
 	[Fact]
 	public void StartLoadsTheSessionAndARoundBegins() {
 		Player player = Game.start(0);
-		player.run("click startBtn", "wait 1");
+		player.play("click startBtn", "wait 1");
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.Equal(Dratetix.GameState.Running, MainLogic.getInstance().state);
 	}
@@ -45,25 +45,25 @@ public class TitleTests {
 	[Fact]
 	public void BrowsingCatsShowsTheLockConditionWithItsCount() {
 		Player player = Game.start(0);
-		string screen = player.run("click onNextKitty", "wait 1");
+		string screen = player.play("click onNextKitty", "wait 1");
 		Assert.Contains("nameText: Vanilla", screen);
 		Assert.DoesNotContain("conditionText", screen);
-		screen = player.run("click onNextKitty", "wait 1");
+		screen = player.play("click onNextKitty", "wait 1");
 		Assert.Contains("nameText: MrWhite", screen);
 		Assert.Contains("conditionText: Cakes to pass: 100", screen);
 		Assert.Contains("priceText: x 150", screen);
 		Assert.Equal(2, PlayerPrefs.GetInt("selectedKitty"));
-		screen = player.run("click onPrevKitty", "wait 1", "click onPrevKitty", "wait 1", "click onPrevKitty", "wait 1");
+		screen = player.play("click onPrevKitty", "wait 1", "click onPrevKitty", "wait 1", "click onPrevKitty", "wait 1");
 		Assert.Contains("nameText: Milton", screen);
 	}
 
 	[Fact]
 	public void BuyingACatSpendsSardinesAndUnlocksIt() {
 		Player player = Game.start(0, ("sardine", 120), ("version", 10404));
-		player.run("click onNextKitty", "wait 1", "click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
-		string screen = player.run("click onPurchaseKitty");
+		player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+		string screen = player.play("click onPurchaseKitty");
 		Assert.Contains("[dialog spendSardineConfirm]", screen);
-		screen = player.run("click spendSardineConfirmOK", "wait 1");
+		screen = player.play("click spendSardineConfirmOK", "wait 1");
 		Assert.Equal(20, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(1, PlayerPrefs.GetInt("Hola_enabled"));
 		Assert.DoesNotContain("conditionText", screen);
@@ -72,10 +72,10 @@ public class TitleTests {
 	[Fact]
 	public void TooFewSardinesForACatOpensTheNoSardineDialog() {
 		Player player = Game.start(0);
-		player.run("click onNextKitty", "wait 1", "click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
-		string screen = player.run("click onPurchaseKitty");
+		player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+		string screen = player.play("click onPurchaseKitty");
 		Assert.Contains("[dialog noSardineDlg]", screen);
-		screen = player.run("click noSardineDlgOK");
+		screen = player.play("click noSardineDlgOK");
 		Assert.Contains("purchaseSardine", screen);
 		Assert.Equal(25, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(0, PlayerPrefs.GetInt("Hola_enabled"));
@@ -84,7 +84,7 @@ public class TitleTests {
 
 public class HatTests {
 	static string toHats(Player player) {
-		return player.run("click onConfigAccessory", "wait 2");
+		return player.play("click onConfigAccessory", "wait 2");
 	}
 
 	[Fact]
@@ -93,11 +93,11 @@ public class HatTests {
 		string screen = toHats(player);
 		Assert.Contains("hatName: Bow", screen);
 		Assert.Contains("onConfirmAccessory", screen);
-		screen = player.run("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+		screen = player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
 		Assert.Contains("hatName: PartyHat", screen);
 		Assert.Contains("priceTag: 50", screen);
 		Assert.DoesNotContain("onConfirmAccessory", screen);
-		player.run("click onCancelAccessory", "wait 2");
+		player.play("click onCancelAccessory", "wait 2");
 		Assert.Equal(0, PlayerPrefs.GetInt("hatAccessory_0"));
 	}
 
@@ -105,16 +105,16 @@ public class HatTests {
 	public void ABoughtHatIsConfirmedAndWornInTheSession() {
 		Player player = Game.start(0, ("sardine", 60), ("version", 10404));
 		toHats(player);
-		player.run("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
-		string screen = player.run("click onPurchaseAccessory");
+		player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+		string screen = player.play("click onPurchaseAccessory");
 		Assert.Contains("[dialog spendSardineConfirm]", screen);
-		screen = player.run("click spendSardineConfirmOK", "wait 1");
+		screen = player.play("click spendSardineConfirmOK", "wait 1");
 		Assert.Equal(10, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(1, PlayerPrefs.GetInt("accessory_2_enabled"));
 		Assert.Contains("onConfirmAccessory", screen);
-		player.run("click onConfirmAccessory", "wait 2");
+		player.play("click onConfirmAccessory", "wait 2");
 		Assert.Equal(2, PlayerPrefs.GetInt("hatAccessory_0"));
-		player.run("click startBtn", "wait 2");
+		player.play("click startBtn", "wait 2");
 		Assert.Equal("anchorHat", GameObject.Find("PartyHat(Clone)").transform.parent.name);
 	}
 }
@@ -123,9 +123,9 @@ public class ShopTests {
 	[Fact]
 	public void SardinePacksAnswerUnpaidAndGrantNothing() {
 		Player player = Game.start(0);
-		string screen = player.run("click toggleSardinePanel", "click selectSardine2");
+		string screen = player.play("click toggleSardinePanel", "click selectSardine2");
 		Assert.Contains("purchaseSardine", screen);
-		player.run("click purchaseSardine", "wait 1");
+		player.play("click purchaseSardine", "wait 1");
 		Assert.Equal(25, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(0, PlayerPrefs.GetInt("product_sardine_tier_2"));
 	}
@@ -134,7 +134,7 @@ public class ShopTests {
 	public void APaidSardinePackIsConsumedAndGranted() {
 		Player player = Game.start(0);
 		AndroidInAppPurchaseManager.markPaid("product_sardine_tier_3");
-		player.run("click toggleSardinePanel", "click selectSardine3", "click purchaseSardine", "wait 1");
+		player.play("click toggleSardinePanel", "click selectSardine3", "click purchaseSardine", "wait 1");
 		Assert.Equal(1525, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(0, PlayerPrefs.GetInt("product_sardine_tier_3"));
 	}
@@ -142,9 +142,9 @@ public class ShopTests {
 	[Fact]
 	public void AdRemovalAnswersUnpaidAndRestoreFindsNothing() {
 		Player player = Game.start(0);
-		string screen = player.run("click onPurchaseAdsRemoval", "wait 1");
+		string screen = player.play("click onPurchaseAdsRemoval", "wait 1");
 		Assert.Equal(1, PlayerPrefs.GetInt("hasAds"));
-		screen = player.run("click restoreBtn", "wait 1");
+		screen = player.play("click restoreBtn", "wait 1");
 		Assert.Contains("restoreBtn", screen);
 		Assert.DoesNotContain("adsRemovedLabel", screen);
 		Assert.Equal(1, PlayerPrefs.GetInt("hasAds"));
@@ -154,9 +154,9 @@ public class ShopTests {
 	public void PaidAdRemovalTurnsAdsOffAndRestoreShowsIt() {
 		Player player = Game.start(0);
 		AndroidInAppPurchaseManager.markPaid("product_remove_ads");
-		player.run("click onPurchaseAdsRemoval", "wait 1");
+		player.play("click onPurchaseAdsRemoval", "wait 1");
 		Assert.Equal(0, PlayerPrefs.GetInt("hasAds"));
-		string screen = player.run("click restoreBtn", "wait 1");
+		string screen = player.play("click restoreBtn", "wait 1");
 		Assert.Contains("adsRemovedLabel: Ads removed", screen);
 	}
 }
@@ -165,9 +165,9 @@ public class SettingsTests {
 	[Fact]
 	public void TogglesAreKeptInPrefs() {
 		Player player = Game.start(0, ("TutorialFlags", 7));
-		string screen = player.run("click toggleSettingPanel");
+		string screen = player.play("click toggleSettingPanel");
 		Assert.Contains("ToggleMusicButton", screen);
-		player.run("click ToggleMusicButton", "click ToggleSoundButton", "click ToggleRecordingButton", "click ToggleTutorialButton");
+		player.play("click ToggleMusicButton", "click ToggleSoundButton", "click ToggleRecordingButton", "click ToggleTutorialButton");
 		Assert.Equal(0, PlayerPrefs.GetInt("UseMusic"));
 		Assert.Equal(0, PlayerPrefs.GetInt("UseSfx"));
 		Assert.Equal(0, PlayerPrefs.GetInt("turnOnRecording"));
@@ -182,23 +182,23 @@ public class SettingsTests {
 	[Fact]
 	public void TipsCreditsLinkAndQuit() {
 		Player player = Game.start(0);
-		Assert.Contains("onNextTip", player.run("click toggleTipsPanel"));
+		Assert.Contains("onNextTip", player.play("click toggleTipsPanel"));
 		Assert.Equal(1, PlayerPrefs.GetInt("hideToggleTutorialHighlight"));
-		player.run("click onNextTip", "click onPrevTip", "click toggleTipsPanel");
-		string screen = player.run("click toggleCreditPanel", "click onNextCredit");
+		player.play("click onNextTip", "click onPrevTip", "click toggleTipsPanel");
+		string screen = player.play("click toggleCreditPanel", "click onNextCredit");
 		Assert.Contains("onPrevCredit", screen);
 		StringWriter output = new StringWriter();
 		TextWriter old = Console.Out;
 		Console.SetOut(output);
 		try {
-			player.run("click onOpenURL");
+			player.play("click onOpenURL");
 		}
 		finally {
 			Console.SetOut(old);
 		}
 		Assert.Contains("[open url] https://", output.ToString());
-		Assert.Contains("[dialog quitConfirmDlg]", player.run("click onQuitGame"));
-		player.run("click quitConfirmDlgOK");
+		Assert.Contains("[dialog quitConfirmDlg]", player.play("click onQuitGame"));
+		player.play("click quitConfirmDlgOK");
 		Assert.True(Application.quitRequested);
 	}
 
@@ -209,7 +209,7 @@ public class SettingsTests {
 		TextWriter old = Console.Out;
 		Console.SetOut(output);
 		try {
-			player.run("click onShowLeaderboard", "click onShowAchievement", "click GooglePlayButton", "wait 1");
+			player.play("click onShowLeaderboard", "click onShowAchievement", "click GooglePlayButton", "wait 1");
 		}
 		finally {
 			Console.SetOut(old);

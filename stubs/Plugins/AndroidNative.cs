@@ -62,6 +62,10 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 		paid.Add(SKU);
 	}
 
+	internal static void reset() {
+		paid.Clear();
+	}
+
 	public AndroidInventory inventory {
 		get { return stock; }
 	}

@@ -9,6 +9,11 @@ public static class Everyplay {
 	static bool recording;
 	static bool paused;
 
+	internal static void reset() {
+		ready = null;
+		recording = paused = false;
+	}
+
 	public static event ReadyForRecordingDelegate ReadyForRecording {
 		add {
 			ready += value;

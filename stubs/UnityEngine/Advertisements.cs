@@ -17,6 +17,10 @@ namespace UnityEngine.Advertisements {
 	public static class Advertisement {
 		static bool initialized;
 
+		internal static void reset() {
+			initialized = false;
+		}
+
 		public static bool isSupported {
 			get { return true; }
 		}

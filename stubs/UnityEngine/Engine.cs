@@ -46,6 +46,9 @@ namespace UnityEngine {
 			Resources.prefabs.Clear();
 			Application.loadedLevel = 0;
 			Application.quitRequested = false;
+			Advertisements.Advertisement.reset();
+			Everyplay.reset();
+			AndroidInAppPurchaseManager.reset();
 		}
 
 		internal static List<GameObject> sceneObjects() {

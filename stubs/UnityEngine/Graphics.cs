@@ -98,6 +98,7 @@ namespace UnityEngine {
 		public Material sharedMaterial = new Material();
 		[NonSerialized]
 		Material ownMaterial;
+		[NonSerialized]
 		MaterialPropertyBlock block = new MaterialPropertyBlock();
 
 		// Like the engine, the first use of material gives this renderer its own copy.
@@ -225,6 +226,7 @@ namespace UnityEngine {
 
 	public class Animator : Behaviour {
 		public string state = "";
+		[NonSerialized]
 		Dictionary<int, int> integers = new Dictionary<int, int>();
 
 		public static int StringToHash(string name) {

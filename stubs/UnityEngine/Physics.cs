@@ -32,14 +32,26 @@ namespace UnityEngine {
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public Vector3 centerOfMass;
-		public bool isKinematic;
+		bool kinematic;
 		public bool useGravity = true;
 		public float mass = 1.0f;
 		public RigidbodyConstraints constraints;
 		bool sleeping;
+		[NonSerialized]
 		internal List<Collider> supports = new List<Collider>();
 		internal float supportHeight;
 		const float friction = 0.6f;
+
+		// A body moved by its script leaves what it rested on.
+		public bool isKinematic {
+			get { return kinematic; }
+			set {
+				kinematic = value;
+				if(value) {
+					supports.Clear();
+				}
+			}
+		}
 
 		public Vector3 position {
 			get { return transform.position; }
