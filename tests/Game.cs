@@ -41,7 +41,11 @@ static class Play {
 static class Round {
 	/// <summary>Starts a session from the title and lands the kitty on the first cake.</summary>
 	public static Player land(params (string key, int value)[] prefs) {
-		Player player = Game.start(0, prefs);
+		return start(Game.start(0, prefs));
+	}
+
+	/// <summary>Starts a session from the title screen and lands the kitty.</summary>
+	public static Player start(Player player) {
 		player.play("click startBtn", "wait 0.8");
 		for(int i = 0; i < 300 && GameObject.Find("Kitty") == null; ++i) {
 			player.wait(Player.frame);

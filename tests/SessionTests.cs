@@ -115,3 +115,66 @@ public class ContinueTests {
 		Assert.InRange(PlayerPrefs.GetInt("sardine"), 10, 14);
 	}
 }
+
+public class AchievementTests {
+	[Fact]
+	public void AnUnlockedAchievementGivesItsCatAndTheChainedOneActivatesInALaterSession() {
+		Player player = Round.land(("TutorialFlags", 0), ("version", 10404), ("TotalFruitEaten", 99));
+		player.play("click PauseButton", "click buttonMenuClicked", "wait 3.5");
+		Round.start(player);
+		player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "enter Kitty Fruit(Clone)", "wait 0.5");
+		Assert.Equal(1, PlayerPrefs.GetInt("Hola_enabled"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Ginger_enabled"));
+		Assert.Equal(0, PlayerPrefs.GetInt("MrWhite_enabled"));
+	}
+}
+
+public class RecordingTests {
+	[Fact]
+	public void ARoundIsRecordedAndTheReplayPlays() {
+		Player player = Round.land(("TutorialFlags", 0), ("version", 10404));
+		Assert.True(Everyplay.IsRecording());
+		player.play("leave Kitty Cake(Clone)", "wait 3", "click skipBtn", "wait 1");
+		StringWriter output = new StringWriter();
+		TextWriter old = Console.Out;
+		Console.SetOut(output);
+		try {
+			player.play("click buttonShareClicked");
+		}
+		finally {
+			Console.SetOut(old);
+		}
+		Assert.False(Everyplay.IsRecording());
+		Assert.Contains("[everyplay] playing the last recording", output.ToString());
+	}
+}
+
+public class TutorialTests {
+	[Fact]
+	public void TheFirstLandingPausesForTheSlideLesson() {
+		Player player = Round.land(("version", 10404));
+		Assert.Equal(GameState.PausedForTutorial, MainLogic.getInstance().state);
+		Assert.Contains("title: Sliding", player.screen());
+		player.play("click ConfirmDemoButton", "wait 0.5");
+		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
+	}
+}
+
+public class BoxTestScreens {
+	[Fact]
+	public void TheBoxTestButtonsShapeTheBoxAndPushTheCat() {
+		Player player = Game.start(2, 0.5f);
+		SuperBox box = ((TestControl)UnityEngine.Object.FindObjectOfType(typeof(TestControl))).superBox;
+		Assert.True(box.topTrigger.gameObject.activeSelf);
+		player.play("click Slide");
+		Assert.False(box.topTrigger.gameObject.activeSelf);
+		Assert.True(box.backTrigger.gameObject.activeSelf);
+		player.play("click Dash");
+		Assert.Equal(5.0f, GameObject.Find("cat").GetComponent<Rigidbody>().velocity.x, 1);
+		player = Game.start(3, 0.5f);
+		box = ((SuperBoxTest)UnityEngine.Object.FindObjectOfType(typeof(SuperBoxTest))).superBox;
+		player.play("click Jump");
+		Assert.True(box.topTrigger.gameObject.activeSelf);
+		Assert.False(box.backTrigger.gameObject.activeSelf);
+	}
+}
