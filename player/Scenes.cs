@@ -320,7 +320,9 @@ public static class Scenes {
 
 	static void session() {
 		Camera cam = camera();
-		cam.gameObject.AddComponent<CameraControl>();
+		GameObject pivot = obj("cameraPivot", null);
+		cam.transform.SetParent(pivot.transform, false);
+		cam.gameObject.AddComponent<CameraControl>().pivotTr = pivot.transform;
 		MainLogic logic = add<MainLogic>("MainLogic", null);
 		logic.config = config();
 		logic.cakePrefab = cake();

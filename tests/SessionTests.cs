@@ -77,8 +77,8 @@ public class SessionMenuTests {
 public class ContinueTests {
 	static readonly (string, int) lessonsDone = ("TutorialFlags", 0);
 
-	static Player fallen(int sardines) {
-		Player player = Round.land(lessonsDone, ("sardine", sardines), ("version", 10404));
+	static Player fallen(int sardines, params (string, int)[] more) {
+		Player player = Round.land(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(new[] { lessonsDone, ("sardine", sardines), ("version", 10404) }, more)));
 		player.play("leave Kitty Cake(Clone)", "wait 3");
 		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
 		return player;
@@ -86,10 +86,10 @@ public class ContinueTests {
 
 	[Fact]
 	public void SpendingASardineContinuesTheRound() {
-		Player player = fallen(3);
+		Player player = fallen(3, ("continueUsed", 2));
 		player.play("click continueBtn", "wait 3");
 		Assert.Equal(2, PlayerPrefs.GetInt("sardine"));
-		Assert.Equal(1, PlayerPrefs.GetInt("continueUsed"));
+		Assert.Equal(3, PlayerPrefs.GetInt("continueUsed"));
 		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
 		Assert.NotNull(GameObject.Find("Kitty"));
 	}
@@ -176,5 +176,51 @@ public class BoxTestScreens {
 		player.play("click Jump");
 		Assert.True(box.topTrigger.gameObject.activeSelf);
 		Assert.False(box.backTrigger.gameObject.activeSelf);
+	}
+}
+
+public class SessionFixTests {
+	static readonly (string, int) lessonsDone = ("TutorialFlags", 0);
+
+	[Fact]
+	public void ASkippedContinueAdLeavesTheRewardAdGrantingSardines() {
+		Player player = Round.land(lessonsDone, ("version", 10404));
+		player.play("leave Kitty Cake(Clone)", "wait 3", "click continueBtn");
+		UnityEngine.Advertisements.Advertisement.answer = UnityEngine.Advertisements.ShowResult.Skipped;
+		player.play("click noSardineDlgWatchAd", "click noSardineDlgCancel", "wait 5");
+		Assert.Equal(GameState.GameOver, MainLogic.getInstance().state);
+		UnityEngine.Advertisements.Advertisement.answer = UnityEngine.Advertisements.ShowResult.Finished;
+		Assert.Contains("[dialog awardDlg]", player.play("click onShowUnityAds"));
+		Assert.Equal(GameState.GameOver, MainLogic.getInstance().state);
+	}
+
+	[Fact]
+	public void SlidingIntoOneBoxLeavesTheOthersAlone() {
+		Player player = Round.land(lessonsDone, ("version", 10404));
+		player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.6", "release", "wait 0.2", "enter Kitty backTrigger");
+		SuperBox[] boxes = System.Array.ConvertAll(System.Array.FindAll(Engine.all().ToArray(), go => go.name == "Box(Clone)" && go.activeInHierarchy), go => go.GetComponent<SuperBox>());
+		Assert.Equal(2, boxes.Length);
+		Assert.Single(boxes, box => box.state == SuperBox.State.Sliding);
+	}
+
+	[Fact]
+	public void RestartPutsTheCameraBackAfterTheGameOverPullBack() {
+		Player player = Round.land(lessonsDone, ("version", 10404));
+		Vector3 origin = new Vector3(0, 5, -10);
+		player.play("leave Kitty Cake(Clone)", "wait 3", "click skipBtn", "wait 2");
+		Assert.NotEqual(origin, Camera.main.transform.localPosition);
+		player.play("click buttonRestartClicked", "wait 0.5");
+		Assert.InRange(Vector3.Distance(origin, Camera.main.transform.localPosition), 0.0f, 0.01f);
+	}
+
+	[Fact]
+	public void PaidAdRemovalInTheSessionHidesItsButton() {
+		Player player = Round.land(lessonsDone, ("version", 10404), ("failCount", 4));
+		player.play("leave Kitty Cake(Clone)", "wait 3", "click skipBtn", "wait 1");
+		AndroidInAppPurchaseManager.markPaid("product_remove_ads");
+		string screen = player.play("click onPurchaseAdsRemoval", "wait 0.5");
+		Assert.Equal(0, PlayerPrefs.GetInt("hasAds"));
+		Assert.DoesNotContain("onPurchaseAdsRemoval", screen);
+		Assert.Null(GameObject.Find("TitleControl"));
 	}
 }

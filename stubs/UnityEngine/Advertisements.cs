@@ -1,5 +1,5 @@
 // Stand-in for the Unity Ads 1.x SDK (UnityEngine.Advertisements): ready once initialised; a
-// shown ad prints a line and reports Finished. Not the SDK's code.
+// shown ad prints a line and reports Finished (a test may set another answer). Not the SDK's code.
 using System;
 
 namespace UnityEngine.Advertisements {
@@ -17,8 +17,12 @@ namespace UnityEngine.Advertisements {
 	public static class Advertisement {
 		static bool initialized;
 
+		/// <summary>What a shown ad reports: Finished, unless a test sets another answer.</summary>
+		public static ShowResult answer = ShowResult.Finished;
+
 		internal static void reset() {
 			initialized = false;
+			answer = ShowResult.Finished;
 		}
 
 		public static bool isSupported {
@@ -38,7 +42,7 @@ namespace UnityEngine.Advertisements {
 		public static void Show(string zoneId, ShowOptions options) {
 			Console.WriteLine("[ad] " + zoneId + " shown");
 			if(options != null && options.resultCallback != null) {
-				options.resultCallback(ShowResult.Finished);
+				options.resultCallback(answer);
 			}
 		}
 	}
