@@ -95,6 +95,8 @@ public class Player {
 				float dx, dy;
 				if(w.Length < 3 || !float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) || !float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy)) return "usage: drag DX DY";
 				Input.mousePosition += new Vector3(dx, dy, 0);
+				Input.setAxis("Mouse X", dx * 0.1f);
+				Input.setAxis("Mouse Y", dy * 0.1f);
 				Engine.drag(new Vector2(dx, dy));
 				wait(frame);
 				return null;

@@ -302,7 +302,10 @@ public static class Scenes {
 		legacy<DlgCancelButton>(legacyUI).dlgId = 5;
 
 		replacer(listener.gameObject, "title_text_cn", canvas.transform.Find("adsRemovedLabel").GetComponent<Text>());
-		obj("KittyGripping", canvas, typeof(KittyGripping));
+		KittyGripping gripping = ui("KittyGripping", canvas).AddComponent<KittyGripping>();
+		gripping.cat01 = kittySwitch.leftVisual.transform;
+		gripping.cat02 = kittySwitch.rightVisual.transform;
+		gripping.cat03 = kittySwitch.accessoryVisual.transform;
 		AudioSource music = add<AudioSource>("themeMusic", null);
 		music.loop = true;
 		control.themeMusic = music;

@@ -46,7 +46,13 @@ static class Round {
 
 	/// <summary>Starts a session from the title screen and lands the kitty.</summary>
 	public static Player start(Player player) {
-		player.play("click startBtn", "wait 0.8");
+		player.play("click startBtn", "wait 0.5");
+		return touchDown(player);
+	}
+
+	/// <summary>Waits for the kitty to drop and lands it.</summary>
+	public static Player touchDown(Player player) {
+		player.wait(0.3f);
 		for(int i = 0; i < 300 && GameObject.Find("Kitty") == null; ++i) {
 			player.wait(Player.frame);
 		}

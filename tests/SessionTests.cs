@@ -224,3 +224,51 @@ public class SessionFixTests {
 		Assert.Null(GameObject.Find("TitleControl"));
 	}
 }
+
+public class PickupTests {
+	[Fact]
+	public void ASardineOnTheCourseIsPickedUp() {
+		Player player = Game.start(1, 0.0f, ("TutorialFlags", 0));
+		for(int i = 0; i < 8; ++i) {
+			SardineDice.addPlatform();
+		}
+		Round.touchDown(player).play("wait 1.5", "touch Box(Clone) Cake(Clone)", "enter Kitty Fruit(Clone)", "wait 0.5");
+		Assert.Equal(1, PlayerPrefs.GetInt("sardine"));
+	}
+
+	[Fact]
+	public void DraggingUpWhileRunningJumps() {
+		Player player = Round.land(("TutorialFlags", 0), ("version", 10404));
+		player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.4", "drag 0 60", "wait 0.2");
+		Assert.True(GameObject.Find("Kitty").transform.position.y > 0.5f);
+	}
+
+	[Fact]
+	public void DraggingOnTheTitleSpinsTheCats() {
+		Player player = Game.start(0);
+		Quaternion before = GameObject.Find("leftVisual").transform.rotation;
+		player.play("drag 30 0");
+		Assert.True(Quaternion.Angle(before, GameObject.Find("leftVisual").transform.rotation) > 1.0f);
+	}
+}
+
+public class ChineseTests {
+	[Fact]
+	public void AChineseDeviceReadsTheChineseDataAndLabels() {
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentUICulture;
+		System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("zh-CN");
+		try {
+			Player player = Game.start(0);
+			string screen = player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+			Assert.Contains("nameText: MrWhite", screen);
+			Assert.Contains("conditionText: 还需跳过蛋糕：100", screen);
+			Assert.Contains("pirate: 这不是正版游戏。", screen);
+			Assert.Contains("hatName: 蝴蝶结", player.play("click onConfigAccessory", "wait 2"));
+			player.play("click onConfirmAccessory", "wait 2");
+			Assert.Contains("download: 请从应用商店下载游戏。", Round.start(player).screen());
+		}
+		finally {
+			System.Globalization.CultureInfo.CurrentUICulture = culture;
+		}
+	}
+}
