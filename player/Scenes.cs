@@ -124,6 +124,26 @@ public static class Scenes {
 		replacer.legacyTextList = new[] { notice.pirate, notice.download, notice.copyright };
 	}
 
+	// The sardine shop: a button for each of the three packs, buy and close; it starts hidden.
+	static SardinePanelGroup sardineShop(GameObject canvas, UnityAction purchase, UnityAction close) {
+		GameObject panel = ui("sardinePanelObj", canvas, typeof(SardinePanelGroup));
+		SardinePanelGroup group = panel.GetComponent<SardinePanelGroup>();
+		group.tiers = new[] { CurrencyTier.SardineTier1, CurrencyTier.SardineTier2, CurrencyTier.SardineTier3 };
+		group.priceList = new string[3];
+		group.selectFrames = new GameObject[3];
+		group.priceTags = new Text[3];
+		for(int i = 0; i < 3; ++i) {
+			int tier = i;
+			button("selectSardine" + (i + 1), panel, () => group.selectSardineButton(tier));
+			group.selectFrames[i] = ui("selectFrame" + (i + 1), panel);
+			group.priceTags[i] = label("priceTag" + (i + 1), panel, "");
+		}
+		button("purchaseSardine", panel, purchase);
+		button("closeSardinePanel", panel, close);
+		panel.SetActive(false);
+		return group;
+	}
+
 	static GameConfig config() {
 		GameConfig c = new GameConfig();
 		c.baseLengthProb = new float[] { 0.2f, 0.2f, 0.2f, 0.2f, 0.2f };
@@ -243,21 +263,8 @@ public static class Scenes {
 		credits.nextBtn = button("onNextCredit", creditPanel, listener.onNextCredit).gameObject;
 		credits.prevBtn = button("onPrevCredit", creditPanel, listener.onPrevCredit).gameObject;
 		creditPanel.SetActive(false);
-		GameObject sardinePanel = ui("sardinePanelObj", canvas, typeof(SardinePanelGroup));
-		SardinePanelGroup group = sardinePanel.GetComponent<SardinePanelGroup>();
-		group.tiers = new[] { CurrencyTier.SardineTier1, CurrencyTier.SardineTier2, CurrencyTier.SardineTier3 };
-		group.priceList = new string[3];
-		group.selectFrames = new GameObject[3];
-		group.priceTags = new Text[3];
-		for(int i = 0; i < 3; ++i) {
-			int tier = i;
-			button("selectSardine" + (i + 1), sardinePanel, () => group.selectSardineButton(tier));
-			group.selectFrames[i] = ui("selectFrame" + (i + 1), sardinePanel);
-			group.priceTags[i] = label("priceTag" + (i + 1), sardinePanel, "");
-		}
-		button("purchaseSardine", sardinePanel, listener.purchaseSardine);
-		button("closeSardinePanel", sardinePanel, listener.toggleSardinePanel);
-		sardinePanel.SetActive(false);
+		SardinePanelGroup group = sardineShop(canvas, listener.purchaseSardine, listener.toggleSardinePanel);
+		GameObject sardinePanel = group.gameObject;
 
 		control.spendSardineConfirm = dialog("spendSardineConfirm", canvas, 0, listener.onConfirmDialog, listener.onCancelDialog);
 		control.spendSardineConfirm.gameObject.AddComponent<SpendSardineConfirm>();
@@ -431,22 +438,8 @@ public static class Scenes {
 		listener.cantPurchaseDlg = dialog("cantPurchaseDlg", canvas, 2, listener.onConfirmDialog, null);
 		driver.promptDlg = listener.cantPurchaseDlg;
 
-		GameObject sardinePanel = ui("sardinePanelObj", canvas, typeof(SardinePanelGroup));
-		SardinePanelGroup group = listener.sardinePanel = sardinePanel.GetComponent<SardinePanelGroup>();
-		listener.sardinePanelObj = sardinePanel;
-		group.tiers = new[] { CurrencyTier.SardineTier1, CurrencyTier.SardineTier2, CurrencyTier.SardineTier3 };
-		group.priceList = new string[3];
-		group.selectFrames = new GameObject[3];
-		group.priceTags = new Text[3];
-		for(int i = 0; i < 3; ++i) {
-			int tier = i;
-			button("selectSardine" + (i + 1), sardinePanel, () => group.selectSardineButton(tier));
-			group.selectFrames[i] = ui("selectFrame" + (i + 1), sardinePanel);
-			group.priceTags[i] = label("priceTag" + (i + 1), sardinePanel, "");
-		}
-		button("purchaseSardine", sardinePanel, listener.purchaseSardine);
-		button("closeSardinePanel", sardinePanel, listener.toggleSardinePanel);
-		sardinePanel.SetActive(false);
+		SardinePanelGroup group = listener.sardinePanel = sardineShop(canvas, listener.purchaseSardine, listener.toggleSardinePanel);
+		GameObject sardinePanel = listener.sardinePanelObj = group.gameObject;
 
 		GameObject legacyUI = obj("LegacyUI", null);
 		GameObject lowerDisplay = obj("LowerDisplay", legacyUI, typeof(LowerDisplay));

@@ -27,6 +27,20 @@ static class Game {
 }
 
 static class Play {
+	/// <summary>What the game prints while the action runs.</summary>
+	public static string printed(Action action) {
+		StringWriter output = new StringWriter();
+		TextWriter old = Console.Out;
+		Console.SetOut(output);
+		try {
+			action();
+		}
+		finally {
+			Console.SetOut(old);
+		}
+		return output.ToString();
+	}
+
 	/// <summary>Runs the lines in turn and returns the screen after the last.</summary>
 	public static string play(this Player player, params string[] lines) {
 		string screen = "";

@@ -135,17 +135,9 @@ public class RecordingTests {
 		Player player = Round.land(("TutorialFlags", 0), ("version", 10404));
 		Assert.True(Everyplay.IsRecording());
 		player.play("leave Kitty Cake(Clone)", "wait 3", "click skipBtn", "wait 1");
-		StringWriter output = new StringWriter();
-		TextWriter old = Console.Out;
-		Console.SetOut(output);
-		try {
-			player.play("click buttonShareClicked");
-		}
-		finally {
-			Console.SetOut(old);
-		}
+		string output = Play.printed(() => player.play("click buttonShareClicked"));
 		Assert.False(Everyplay.IsRecording());
-		Assert.Contains("[everyplay] playing the last recording", output.ToString());
+		Assert.Contains("[everyplay] playing the last recording", output);
 	}
 }
 

@@ -187,16 +187,8 @@ public class SettingsTests {
 		player.play("click onNextTip", "click onPrevTip", "click toggleTipsPanel");
 		string screen = player.play("click toggleCreditPanel", "click onNextCredit");
 		Assert.Contains("onPrevCredit", screen);
-		StringWriter output = new StringWriter();
-		TextWriter old = Console.Out;
-		Console.SetOut(output);
-		try {
-			player.play("click onOpenURL");
-		}
-		finally {
-			Console.SetOut(old);
-		}
-		Assert.Contains("[open url] https://", output.ToString());
+		string output = Play.printed(() => player.play("click onOpenURL"));
+		Assert.Contains("[open url] https://", output);
 		Assert.Contains("[dialog quitConfirmDlg]", player.play("click onQuitGame"));
 		player.play("click quitConfirmDlgOK");
 		Assert.True(Application.quitRequested);
@@ -205,17 +197,9 @@ public class SettingsTests {
 	[Fact]
 	public void PlayServicesNeverSignIn() {
 		Player player = Game.start(0);
-		StringWriter output = new StringWriter();
-		TextWriter old = Console.Out;
-		Console.SetOut(output);
-		try {
-			player.play("click onShowLeaderboard", "click onShowAchievement", "click GooglePlayButton", "wait 1");
-		}
-		finally {
-			Console.SetOut(old);
-		}
-		Assert.Contains("[play games] not signed in: no leaderboard", output.ToString());
-		Assert.Contains("[play games] not signed in: no achievements", output.ToString());
+		string output = Play.printed(() => player.play("click onShowLeaderboard", "click onShowAchievement", "click GooglePlayButton", "wait 1"));
+		Assert.Contains("[play games] not signed in: no leaderboard", output);
+		Assert.Contains("[play games] not signed in: no achievements", output);
 		Assert.Equal(1, PlayerPrefs.GetInt("autoConnectPlayService"));
 		Assert.Equal(GPConnectionState.STATE_DISCONNECTED, GooglePlayConnection.state);
 	}
