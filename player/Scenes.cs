@@ -382,6 +382,8 @@ public static class Scenes {
 		GameObject tutor = obj("TutorialPlayer", null, typeof(TutorialPlayer));
 		tutor.GetComponent<TutorialPlayer>().cat = neo;
 		tutor.GetComponent<TutorialPlayer>().pawAnchors = new Vector3[4];
+		tutor.GetComponent<TutorialPlayer>().slideTriggerSpeed = 11.0f;
+		tutor.GetComponent<TutorialPlayer>().jumpTriggerSpeed = 11.0f;
 		GameObject paw = obj("TouchPaw", null, typeof(TouchPaw));
 		obj("pawTr", paw, typeof(SpriteRenderer));
 		obj("ringTr", paw, typeof(SpriteRenderer));

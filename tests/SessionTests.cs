@@ -143,12 +143,15 @@ public class RecordingTests {
 
 public class TutorialTests {
 	[Fact]
-	public void TheFirstLandingPausesForTheSlideLesson() {
+	public void TheFirstRoundTeachesTheSlide() {
 		Player player = Round.land(("version", 10404));
 		Assert.Equal(GameState.PausedForTutorial, MainLogic.getInstance().state);
 		Assert.Contains("title: Sliding", player.screen());
-		player.play("click ConfirmDemoButton", "wait 0.5");
-		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
+		player.play("click ConfirmDemoButton", "wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.6");
+		Assert.Equal(GameState.PausedForTutorial, MainLogic.getInstance().state);
+		player.play("release", "wait 0.3", "enter Kitty backTrigger", "wait 2", "press", "release");
+		Assert.Equal(0, PlayerPrefs.GetInt("TutorialFlags") & 0x2);
+		Assert.Equal(0x4, PlayerPrefs.GetInt("TutorialFlags") & 0x4);
 	}
 }
 
