@@ -133,7 +133,7 @@ public class Player {
 			return null;
 		}
 		GameObject target = find(name);
-		if(target == null || !clickable(target)) {
+		if(target == null || !clickable(target) || hidden(target)) {
 			return "nothing to click named " + name;
 		}
 		Engine.pointerTarget = target;
@@ -168,10 +168,10 @@ public class Player {
 		return go.GetComponent<GUIButton>() != null || go.GetComponent<ObjectButton>() != null;
 	}
 
+	// A user interface placed beyond the screen's edge, as closed dialogs and panels are.
 	static bool hidden(GameObject go) {
 		for(Transform t = go.transform; t != null; t = t.parent) {
-			ConfirmDialog dlg = t.GetComponent<ConfirmDialog>();
-			if(dlg != null && !dlg.InModal) {
+			if(t is RectTransform && (Mathf.Abs(t.position.x) >= Screen.width || Mathf.Abs(t.position.y) >= Screen.height)) {
 				return true;
 			}
 		}

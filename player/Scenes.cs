@@ -198,7 +198,6 @@ public static class Scenes {
 		kittySwitch.rightModel = kittySwitch.rightVisual.gameObject;
 		GameObject accessoryKitty = obj("accessoryKitty", null, typeof(Rigidbody), typeof(AccessoryKitty));
 		kittySwitch.accessoryVisual = visual("accessoryVisual", accessoryKitty);
-		obj("transitionControl", null, typeof(TransitionControl));
 		obj("cameraTransition", null, typeof(CameraTransition));
 
 		GameObject canvas = ui("Canvas", null);
@@ -208,26 +207,28 @@ public static class Scenes {
 		initMask.AddComponent<InitMaskPrompt>().promptTexts = new[] { "Loading", "Loading.", "Loading.." };
 		ui("secondMask", canvas, typeof(Image)).SetActive(false);
 		button("reloadSceneBtn", canvas, listener.onReloadScene);
-		listener.startBtn = button("startBtn", canvas, listener.onStart);
-		button("onNextKitty", canvas, listener.onNextKitty);
-		button("onPrevKitty", canvas, listener.onPrevKitty);
-		button("onConfigAccessory", canvas, listener.onConfigAccessory);
-		button("onEveryplay", canvas, listener.onEveryplay);
-		button("onShowLeaderboard", canvas, listener.onShowLeaderboard);
-		button("onShowAchievement", canvas, listener.onShowAchievement);
-		button("onQuitGame", canvas, listener.onQuitGame);
-		button("onOpenURL", canvas, () => listener.onOpenURL("https://www.kickstarter.com"));
-		button("toggleSardinePanel", canvas, listener.toggleSardinePanel);
-		button("toggleSettingPanel", canvas, listener.toggleSettingPanel);
-		button("toggleTipsPanel", canvas, listener.toggleTipsPanel);
-		button("toggleCreditPanel", canvas, listener.toggleCreditPanel);
-		control.removeAdsBtn = button("onPurchaseAdsRemoval", canvas, listener.onPurchaseAdsRemoval).gameObject;
-		control.restoreBtn = button("restoreBtn", canvas, listener.onRestorePurchase).gameObject;
-		label("adsRemovedLabel", canvas, "Ads removed");
+		GameObject selection = ui("selectionButtons", canvas);
+		button("onNextKitty", selection, listener.onNextKitty);
+		button("onPrevKitty", selection, listener.onPrevKitty);
+		GameObject titleGroup = slider("titleGroup", canvas, true);
+		listener.startBtn = button("startBtn", titleGroup, listener.onStart);
+		button("onConfigAccessory", titleGroup, listener.onConfigAccessory);
+		button("onEveryplay", titleGroup, listener.onEveryplay);
+		button("onShowLeaderboard", titleGroup, listener.onShowLeaderboard);
+		button("onShowAchievement", titleGroup, listener.onShowAchievement);
+		button("onQuitGame", titleGroup, listener.onQuitGame);
+		button("onOpenURL", titleGroup, () => listener.onOpenURL("https://www.kickstarter.com"));
+		button("toggleSardinePanel", titleGroup, listener.toggleSardinePanel);
+		button("toggleSettingPanel", titleGroup, listener.toggleSettingPanel);
+		button("toggleTipsPanel", titleGroup, listener.toggleTipsPanel);
+		button("toggleCreditPanel", titleGroup, listener.toggleCreditPanel);
+		control.removeAdsBtn = button("onPurchaseAdsRemoval", titleGroup, listener.onPurchaseAdsRemoval).gameObject;
+		control.restoreBtn = button("restoreBtn", titleGroup, listener.onRestorePurchase).gameObject;
+		Text adsRemoved = label("adsRemovedLabel", titleGroup, "Ads removed");
 
-		GameObject names = ui("NameGroup", canvas, typeof(NameGroup));
+		GameObject names = ui("NameGroup", titleGroup, typeof(NameGroup));
 		label("nameText", names, "");
-		GameObject condition = ui("KittyCondition", canvas, typeof(KittyCondition));
+		GameObject condition = ui("KittyCondition", titleGroup, typeof(KittyCondition));
 		GameObject locked = ui("lockedGroup", condition);
 		label("conditionText", locked, "");
 		GameObject purchase = ui("purchasePrompt", locked);
@@ -238,7 +239,7 @@ public static class Scenes {
 		sardines.GetComponent<SardineDisplay>().forTitle = true;
 		label("count", sardines, "");
 
-		GameObject hats = ui("AccessoryUI", canvas);
+		GameObject hats = slider("AccessoryUI", canvas, false);
 		GameObject hatName = ui("AccessoryNameGroup", hats, typeof(AccessoryNameGroup));
 		hatName.GetComponent<AccessoryNameGroup>().nameText = label("hatName", hatName, "");
 		GameObject confirm = ui("AccessoryConfirmGroup", hats, typeof(AccessoryConfirmGroup));
@@ -248,6 +249,10 @@ public static class Scenes {
 		label("priceTag", purchaseGroup, "");
 		button("onPurchaseAccessory", purchaseGroup, listener.onPurchaseAccessory);
 		button("onCancelAccessory", hats, listener.onCancelAccessory);
+		TransitionControl transition = add<TransitionControl>("transitionControl", null);
+		transition.selectionButtons = selection;
+		transition.titleUIGroups = new[] { titleGroup.GetComponent<GroupSlider>() };
+		transition.accessoryUIGroups = new[] { hats.GetComponent<GroupSlider>() };
 
 		GameObject settings = ui("settingPanelObj", canvas);
 		listener.toggles = new DratetixSlideToggleButton[] {
@@ -302,13 +307,13 @@ public static class Scenes {
 		ToggleSardinePanelButton sardineToggle = legacy<ToggleSardinePanelButton>(legacyUI);
 		sardineToggle.panelRef = sardinePanel;
 		sardineToggle.forTitle = true;
-		legacy<SardinePanelOKButton>(legacyUI);
-		legacy<SelectSardineButton>(legacyUI).sardinePanelGroup = group;
-		legacy<PurchaseSardineButton>(legacyUI).sardinePanelGroup = group;
+		legacy<SardinePanelOKButton>(sardinePanel);
+		legacy<SelectSardineButton>(sardinePanel).sardinePanelGroup = group;
+		legacy<PurchaseSardineButton>(sardinePanel).sardinePanelGroup = group;
 		legacy<DlgConfirmButton>(legacyUI).dlgId = 5;
 		legacy<DlgCancelButton>(legacyUI).dlgId = 5;
 
-		replacer(listener.gameObject, "title_text_cn", canvas.transform.Find("adsRemovedLabel").GetComponent<Text>());
+		replacer(listener.gameObject, "title_text_cn", adsRemoved);
 		KittyGripping gripping = ui("KittyGripping", canvas).AddComponent<KittyGripping>();
 		gripping.cat01 = kittySwitch.leftVisual.transform;
 		gripping.cat02 = kittySwitch.rightVisual.transform;
@@ -316,6 +321,18 @@ public static class Scenes {
 		AudioSource music = add<AudioSource>("themeMusic", null);
 		music.loop = true;
 		control.themeMusic = music;
+	}
+
+	// A group that slides between its place and one beyond the screen's lower edge.
+	static GameObject slider(string name, GameObject parent, bool forTitle) {
+		GameObject go = ui(name, parent);
+		GroupSlider slider = go.AddComponent<GroupSlider>();
+		slider.forTitleUI = forTitle;
+		slider.outPos = new Vector3(0, -2, 0);
+		if(!forTitle) {
+			go.transform.localPosition = new Vector3(0, -2 * Screen.height, 0);
+		}
+		return go;
 	}
 
 	static T toggle<T>(GameObject panel) where T : DratetixSlideToggleButton {
@@ -453,19 +470,19 @@ public static class Scenes {
 		legacy<TitleButton>(legacyUI);
 		legacy<PlayVideoButton>(legacyUI);
 		legacy<ShareButton>(legacyUI);
-		legacy<LeaderboardButton>(legacyUI);
+		legacy<LeaderboardButton>(legacyUI).forTitle = false;
 		legacy<GUIButton>(legacyUI).isAdsTrigger = true;
 		GameObject countDown = obj("ContinueCountDown", legacyUI, typeof(ContinueCountDown));
 		ContinueCountDown legacyTimer = countDown.GetComponent<ContinueCountDown>();
-		legacyTimer.indicators = new ContinueIndicator[0];
+		legacyTimer.indicators = timer.indicators;
 		legacyTimer.continueBtn = legacy<ContinueButton>(countDown);
 		legacyTimer.continueBtn.timer = legacyTimer;
 		legacy<SkipContinueButton>(countDown).timer = legacyTimer;
 		legacy<DlgOkButton>(legacyUI).dlgId = 1;
 		legacy<ToggleSardinePanelButton>(legacyUI).panelRef = sardinePanel;
-		legacy<SardinePanelOKButton>(legacyUI);
-		legacy<SelectSardineButton>(legacyUI).sardinePanelGroup = group;
-		legacy<PurchaseSardineButton>(legacyUI).sardinePanelGroup = group;
+		legacy<SardinePanelOKButton>(sardinePanel);
+		legacy<SelectSardineButton>(sardinePanel).sardinePanelGroup = group;
+		legacy<PurchaseSardineButton>(sardinePanel).sardinePanelGroup = group;
 	}
 
 	static GameObject cake() {

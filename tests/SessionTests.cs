@@ -182,7 +182,7 @@ public class SessionFixTests {
 		Player player = Round.land(lessonsDone, ("version", 10404));
 		player.play("leave Kitty Cake(Clone)", "wait 3", "click continueBtn");
 		UnityEngine.Advertisements.Advertisement.answer = UnityEngine.Advertisements.ShowResult.Skipped;
-		player.play("click noSardineDlgWatchAd", "click noSardineDlgCancel", "wait 5");
+		player.play("click noSardineDlgWatchAd", "wait 6");
 		Assert.Equal(GameState.GameOver, MainLogic.getInstance().state);
 		UnityEngine.Advertisements.Advertisement.answer = UnityEngine.Advertisements.ShowResult.Finished;
 		Assert.Contains("[dialog awardDlg]", player.play("click onShowUnityAds"));
