@@ -6,7 +6,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts the player on a scene with empty prefs (or the ones given) in a folder of its own.
+/// Starts the player on a scene with empty prefs (or the ones given) in a folder of its own, as a
+/// new run of the program: the game's static dice start over and the random numbers repeat.
 /// </summary>
 static class Game {
 	public static Player start(int level, params (string key, int value)[] prefs) {
@@ -17,6 +18,8 @@ static class Game {
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
 		Engine.reset();
+		Dratetix.SardineDice.reset();
+		UnityEngine.Random.seed = 7;
 		foreach((string key, int value) in prefs) {
 			PlayerPrefs.SetInt(key, value);
 		}
