@@ -480,7 +480,6 @@ namespace UnityEngine {
 					RectTransform rt = c as RectTransform;
 					if(rt != null) {
 						((RectTransform)t).sizeDelta = rt.sizeDelta;
-						((RectTransform)t).anchoredPosition = rt.anchoredPosition;
 					}
 					t.localPosition = ((Transform)c).localPosition;
 					t.localRotation = ((Transform)c).localRotation;

@@ -25,14 +25,10 @@ namespace UnityEngine {
 	}
 
 	public class Texture : Object {
-		public int width;
-		public int height;
 	}
 
 	public class Texture2D : Texture {
 		public Texture2D(int width, int height) {
-			this.width = width;
-			this.height = height;
 		}
 
 		public void ReadPixels(Rect source, int destX, int destY) {
@@ -49,9 +45,6 @@ namespace UnityEngine {
 	}
 
 	public class Shader : Object {
-		public static Shader Find(string name) {
-			return new Shader { name = name };
-		}
 	}
 
 	public class Material : Object {
@@ -74,11 +67,6 @@ namespace UnityEngine {
 		public void SetColor(string propertyName, Color value) {
 			colors[propertyName] = value;
 		}
-
-		public Color GetColor(string propertyName) {
-			Color c;
-			return colors.TryGetValue(propertyName, out c) ? c : Color.white;
-		}
 	}
 
 	public sealed class MaterialPropertyBlock {
@@ -86,10 +74,6 @@ namespace UnityEngine {
 
 		public void SetColor(string propertyName, Color value) {
 			colors[propertyName] = value;
-		}
-
-		public void Clear() {
-			colors.Clear();
 		}
 	}
 
@@ -196,7 +180,6 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public float time;
-		public float volume = 1.0f;
 		public bool loop;
 		public bool isPlaying { get; private set; }
 
@@ -247,11 +230,6 @@ namespace UnityEngine {
 
 		public void SetInteger(int id, int value) {
 			integers[id] = value;
-		}
-
-		public int GetInteger(int id) {
-			int v;
-			return integers.TryGetValue(id, out v) ? v : 0;
 		}
 	}
 

@@ -109,12 +109,6 @@ namespace UnityEngine {
 			Engine.objects.Add(this);
 		}
 
-		public GameObject(string name, params Type[] types) : this(name) {
-			foreach(Type t in types) {
-				AddComponent(t);
-			}
-		}
-
 		public Transform transform {
 			get { return (Transform)components[0]; }
 		}
@@ -295,7 +289,6 @@ namespace UnityEngine {
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Collider collider { get { return owner.collider; } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 	}
 
 	public class Behaviour : Component {

@@ -63,10 +63,6 @@ namespace UnityEngine {
 			set { transform.rotation = value; }
 		}
 
-		public void AddForce(Vector3 force) {
-			AddForce(force, ForceMode.Force);
-		}
-
 		public void AddForce(Vector3 force, ForceMode mode) {
 			sleeping = false;
 			switch(mode) {
@@ -85,10 +81,6 @@ namespace UnityEngine {
 			sleeping = true;
 			velocity = Vector3.zero;
 			angularVelocity = Vector3.zero;
-		}
-
-		public void WakeUp() {
-			sleeping = false;
 		}
 
 		bool frozen(RigidbodyConstraints c) {
@@ -172,14 +164,6 @@ namespace UnityEngine {
 		}
 
 		public Collider collider { get; private set; }
-
-		public GameObject gameObject {
-			get { return collider == null ? null : collider.gameObject; }
-		}
-
-		public Transform transform {
-			get { return collider == null ? null : collider.transform; }
-		}
 	}
 
 	public struct Ray {
@@ -198,10 +182,6 @@ namespace UnityEngine {
 		public Collider collider { get; internal set; }
 		public float distance { get; internal set; }
 		public Vector3 point { get; internal set; }
-
-		public Transform transform {
-			get { return collider == null ? null : collider.transform; }
-		}
 	}
 
 	public static class Physics {

@@ -24,10 +24,6 @@ namespace UnityEngine {
 			get { return unscaledTime; }
 		}
 
-		public static int frameCount {
-			get { return Engine.frameCount; }
-		}
-
 		internal static void advance(float dt) {
 			unscaledDeltaTime = dt;
 			unscaledTime += dt;
@@ -165,16 +161,6 @@ namespace UnityEngine {
 			return all.ContainsKey(key);
 		}
 
-		public static void DeleteKey(string key) {
-			all.Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll() {
-			all.Clear();
-			Save();
-		}
-
 		public static int GetInt(string key) {
 			return GetInt(key, 0);
 		}
@@ -193,20 +179,11 @@ namespace UnityEngine {
 			return all.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
 		}
 
-		public static string GetString(string key) {
-			object v;
-			return all.TryGetValue(key, out v) && v is string ? (string)v : "";
-		}
-
 		public static void SetInt(string key, int value) {
 			set(key, value);
 		}
 
 		public static void SetFloat(string key, float value) {
-			set(key, value);
-		}
-
-		public static void SetString(string key, string value) {
 			set(key, value);
 		}
 	}
@@ -218,10 +195,6 @@ namespace UnityEngine {
 	public static class Resources {
 		/// <summary>The placeholder prefabs that the host registers, by path.</summary>
 		public static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-
-		public static Object Load(string path) {
-			return Load(path, typeof(Object));
-		}
 
 		public static Object Load(string path, Type systemTypeInstance) {
 			if(systemTypeInstance == typeof(TextAsset)) {
@@ -284,10 +257,6 @@ namespace UnityEngine {
 			mousePosition = Vector3.zero;
 		}
 
-		public static bool GetMouseButton(int button) {
-			return button == 0 && held;
-		}
-
 		public static bool GetMouseButtonDown(int button) {
 			return button == 0 && down;
 		}
@@ -313,10 +282,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) {
-			Console.Error.WriteLine(message);
-		}
-
-		public static void LogError(object message) {
 			Console.Error.WriteLine(message);
 		}
 

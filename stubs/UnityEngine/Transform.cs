@@ -155,10 +155,6 @@ namespace UnityEngine {
 			return new Vector3(local.x / nonZero(s.x), local.y / nonZero(s.y), local.z / nonZero(s.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 d) {
-			return rotation * d;
-		}
-
 		public void Translate(Vector3 translation) {
 			Translate(translation, Space.Self);
 		}
@@ -190,15 +186,10 @@ namespace UnityEngine {
 			position = point + q * (position - point);
 			rotation = q * rotation;
 		}
-
-		public void LookAt(Vector3 worldPosition) {
-			rotation = Quaternion.LookRotation(worldPosition - position);
-		}
 	}
 
 	public sealed class RectTransform : Transform {
 		public Vector2 sizeDelta = new Vector2(100.0f, 30.0f);
-		public Vector2 anchoredPosition;
 
 		public Rect rect {
 			get { return new Rect(-sizeDelta.x / 2.0f, -sizeDelta.y / 2.0f, sizeDelta.x, sizeDelta.y); }
