@@ -38,15 +38,6 @@ public class Player {
 		}
 	}
 
-	public GameObject find(string name) {
-		foreach(GameObject go in Engine.all()) {
-			if(go.name == name && go.activeInHierarchy) {
-				return go;
-			}
-		}
-		return null;
-	}
-
 	// Of the objects with this name, the one nearest to the other party of a contact.
 	GameObject nearest(string name, GameObject to) {
 		GameObject best = null;
@@ -109,7 +100,7 @@ public class Player {
 			case "enter":
 			case "leave":
 				if(w.Length < 3) return "usage: " + w[0] + " A B";
-				GameObject a = find(w[1]), b = nearest(w[2], a);
+				GameObject a = GameObject.Find(w[1]), b = nearest(w[2], a);
 				if(a == null || b == null) return "no object named " + (a == null ? w[1] : w[2]);
 				Engine.contact(a, b, w[0] != "leave");
 				wait(frame);
@@ -132,7 +123,7 @@ public class Player {
 			wait(2 * frame);
 			return null;
 		}
-		GameObject target = find(name);
+		GameObject target = GameObject.Find(name);
 		if(target == null || !clickable(target) || hidden(target)) {
 			return "nothing to click named " + name;
 		}

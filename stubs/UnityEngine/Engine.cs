@@ -51,7 +51,8 @@ namespace UnityEngine {
 			AndroidInAppPurchaseManager.reset();
 		}
 
-		internal static List<GameObject> sceneObjects() {
+		/// <summary>All live objects of the scene.</summary>
+		public static List<GameObject> all() {
 			List<GameObject> result = new List<GameObject>();
 			foreach(GameObject go in objects) {
 				if(!go.isAsset && !go.destroyed) {
@@ -59,11 +60,6 @@ namespace UnityEngine {
 				}
 			}
 			return result;
-		}
-
-		/// <summary>All live objects of the scene, for the host's screen.</summary>
-		public static List<GameObject> all() {
-			return sceneObjects();
 		}
 
 		/// <summary>Marks an object and its children as an asset (a prefab): out of the scene, never run.</summary>
@@ -78,7 +74,7 @@ namespace UnityEngine {
 		/// <summary>Loads scene i now: what is not kept is destroyed, then the builder builds it.</summary>
 		public static void loadLevel(int i) {
 			pendingLevel = -1;
-			foreach(GameObject go in sceneObjects()) {
+			foreach(GameObject go in all()) {
 				if(go.transform.parent == null && !go.keep) {
 					destroyNow(go);
 				}
@@ -92,7 +88,7 @@ namespace UnityEngine {
 			finally {
 				loading = false;
 			}
-			foreach(GameObject go in sceneObjects()) {
+			foreach(GameObject go in all()) {
 				if(go.transform.parent == null && !go.keep) {
 					awaken(go);
 				}
@@ -201,7 +197,7 @@ namespace UnityEngine {
 
 		internal static List<T> live<T>() {
 			List<T> result = new List<T>();
-			foreach(GameObject go in sceneObjects()) {
+			foreach(GameObject go in all()) {
 				if(!go.activeInHierarchy) {
 					continue;
 				}

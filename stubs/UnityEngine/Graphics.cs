@@ -125,7 +125,7 @@ namespace UnityEngine {
 
 		public static Camera main {
 			get {
-				foreach(GameObject go in Engine.sceneObjects()) {
+				foreach(GameObject go in Engine.all()) {
 					if(go.tag == "MainCamera" && go.activeInHierarchy && go.GetComponent<Camera>() != null) {
 						return go.GetComponent<Camera>();
 					}

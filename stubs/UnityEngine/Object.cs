@@ -50,7 +50,7 @@ namespace UnityEngine {
 		}
 
 		public static Object FindObjectOfType(Type t) {
-			foreach(GameObject go in Engine.sceneObjects()) {
+			foreach(GameObject go in Engine.all()) {
 				if(!go.activeInHierarchy) {
 					continue;
 				}
@@ -228,7 +228,7 @@ namespace UnityEngine {
 		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		public static GameObject Find(string name) {
-			foreach(GameObject go in Engine.sceneObjects()) {
+			foreach(GameObject go in Engine.all()) {
 				if(go.name == name && go.activeInHierarchy) {
 					return go;
 				}
