@@ -39,18 +39,8 @@ static class Wiring {
 
 	static void collect(GameObject go, List<GameObject> into) {
 		into.Add(go);
-		foreach(Transform child in go.GetComponentsInChildrenAll()) {
-			into.Add(child.gameObject);
-		}
-	}
-
-	static IEnumerable<Transform> GetComponentsInChildrenAll(this GameObject go) {
 		for(int i = 0; i < go.transform.childCount; ++i) {
-			Transform child = go.transform.GetChild(i);
-			yield return child;
-			foreach(Transform t in child.gameObject.GetComponentsInChildrenAll()) {
-				yield return t;
-			}
+			collect(go.transform.GetChild(i).gameObject, into);
 		}
 	}
 
