@@ -159,8 +159,13 @@ public class Player {
 		return go.GetComponent<GUIButton>() != null || go.GetComponent<ObjectButton>() != null;
 	}
 
-	// A user interface placed beyond the screen's edge, as closed dialogs and panels are.
+	// A user interface placed beyond the screen's edge, as closed dialogs and panels are: uGUI in
+	// pixels, legacy GUI in viewport coordinates (0 to 1).
 	static bool hidden(GameObject go) {
+		Vector3 viewport = go.transform.position;
+		if(go.GetComponent<GUIElement>() != null && (viewport.x < 0 || viewport.x > 1 || viewport.y < 0 || viewport.y > 1)) {
+			return true;
+		}
 		for(Transform t = go.transform; t != null; t = t.parent) {
 			if(t is RectTransform && (Mathf.Abs(t.position.x) >= Screen.width || Mathf.Abs(t.position.y) >= Screen.height)) {
 				return true;

@@ -478,7 +478,11 @@ public static class Scenes {
 		legacyTimer.continueBtn = legacy<ContinueButton>(countDown);
 		legacyTimer.continueBtn.timer = legacyTimer;
 		legacy<SkipContinueButton>(countDown).timer = legacyTimer;
-		legacy<DlgOkButton>(legacyUI).dlgId = 1;
+		DlgOkButton ok = legacy<DlgOkButton>(legacyUI);
+		ok.dlgId = 1;
+		// The dialog that it closes: nobody opens it, so it starts closed like the others.
+		ok.parentDlg = ui("parentDlg", canvas).AddComponent<ConfirmDialog>();
+		ok.parentDlg.outPos = new Vector3(0, 2, 0);
 		legacy<ToggleSardinePanelButton>(legacyUI).panelRef = sardinePanel;
 		legacy<SardinePanelOKButton>(sardinePanel);
 		legacy<SelectSardineButton>(sardinePanel).sardinePanelGroup = group;

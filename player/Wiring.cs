@@ -7,7 +7,8 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// Does what the editor's saved scene does for the scripts' fields: a reference that the scene
-/// code left empty is filled from the object of that name, else from the script's own object
+/// code left empty is filled from the object of that name (for a text or image, one among the
+/// script's own children, as each script holds its own labels), else from the script's own object
 /// (engine components), else from the one script of that type in the scene, else from a blank
 /// placeholder named after the field. Arrays of engine objects get placeholderCount blanks, other
 /// arrays and strings start empty, as the editor saves them.
@@ -94,14 +95,16 @@ static class Wiring {
 		}
 	}
 
-	static GameObject find(string name, GameObject owner) {
-		GameObject root = owner.transform.root.gameObject;
+	static GameObject find(string name, GameObject owner, bool own) {
 		List<GameObject> candidates = new List<GameObject>();
-		if(Engine.all().Contains(owner)) {
+		if(own) {
+			collect(owner, candidates);
+		}
+		else if(Engine.all().Contains(owner)) {
 			candidates = Engine.all();
 		}
 		else {
-			collect(root, candidates);
+			collect(owner.transform.root.gameObject, candidates);
 		}
 		foreach(GameObject go in candidates) {
 			if(go.name == name) {
@@ -117,7 +120,7 @@ static class Wiring {
 			asset.name = name;
 			return asset;
 		}
-		GameObject named = find(name, owner);
+		GameObject named = find(name, owner, typeof(Graphic).IsAssignableFrom(type) || typeof(GUIElement).IsAssignableFrom(type));
 		if(type == typeof(GameObject)) {
 			if(named == null) {
 				named = child(owner, name, queue);

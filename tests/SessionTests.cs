@@ -70,7 +70,17 @@ public class SessionMenuTests {
 		string screen = player.play("leave Kitty Cake(Clone)", "wait 8");
 		Assert.Equal(GameState.GameOver, MainLogic.getInstance().state);
 		Assert.Equal(10.0f, PlayerPrefs.GetFloat("Highscore"));
-		Assert.Contains("10", screen);
+		Assert.Contains("HighscoreDisplay: 10", screen);
+		Assert.NotNull(GameObject.Find("newHighscore"));
+		// A higher best stays, shown apart from the round's score.
+		player = Game.start(0, lessonsDone);
+		PlayerPrefs.SetFloat("Highscore", 99.0f);
+		Round.intoBox(Round.start(player));
+		screen = player.play("leave Kitty Cake(Clone)", "wait 8");
+		Assert.Contains("scoreText: 10", screen);
+		Assert.Contains("HighscoreDisplay: 99", screen);
+		Assert.Null(GameObject.Find("newHighscore"));
+		Assert.Equal(99.0f, PlayerPrefs.GetFloat("Highscore"));
 	}
 }
 
@@ -147,7 +157,11 @@ public class TutorialTests {
 		Player player = Round.land(("version", 10404));
 		Assert.Equal(GameState.PausedForTutorial, MainLogic.getInstance().state);
 		Assert.Contains("title: Sliding", player.screen());
-		player.play("click ConfirmDemoButton", "wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.6");
+		Assert.DoesNotContain("[dialog", player.screen());
+		string screen = player.play("click ConfirmDemoButton");
+		Assert.DoesNotContain("title: Sliding", screen);
+		Assert.DoesNotContain("ConfirmDemoButton", screen);
+		player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.6");
 		Assert.Equal(GameState.PausedForTutorial, MainLogic.getInstance().state);
 		player.play("release", "wait 0.3", "enter Kitty backTrigger", "wait 2", "press", "release");
 		Assert.Equal(0, PlayerPrefs.GetInt("TutorialFlags") & 0x2);

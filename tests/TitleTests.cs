@@ -108,11 +108,12 @@ public class HatTests {
 		player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
 		string screen = player.play("click onPurchaseAccessory");
 		Assert.Contains("[dialog spendSardineConfirm]", screen);
+		Assert.Contains("priceText: 50", screen);
 		screen = player.play("click spendSardineConfirmOK", "wait 1");
 		Assert.Equal(10, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(1, PlayerPrefs.GetInt("accessory_2_enabled"));
 		Assert.Contains("onConfirmAccessory", screen);
-		player.play("click onConfirmAccessory", "wait 2");
+		Assert.DoesNotContain("priceText", player.play("click onConfirmAccessory", "wait 2"));
 		Assert.Equal(2, PlayerPrefs.GetInt("hatAccessory_0"));
 		player.play("click startBtn", "wait 2");
 		Assert.Equal("anchorHat", GameObject.Find("PartyHat(Clone)").transform.parent.name);
