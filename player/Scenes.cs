@@ -310,8 +310,8 @@ public static class Scenes {
 		legacy<SardinePanelOKButton>(sardinePanel);
 		legacy<SelectSardineButton>(sardinePanel).sardinePanelGroup = group;
 		legacy<PurchaseSardineButton>(sardinePanel).sardinePanelGroup = group;
-		legacy<DlgConfirmButton>(legacyUI).dlgId = 5;
-		legacy<DlgCancelButton>(legacyUI).dlgId = 5;
+		legacy<DlgConfirmButton>(listener.quitConfirmDlg.gameObject).dlgId = 5;
+		legacy<DlgCancelButton>(listener.quitConfirmDlg.gameObject).dlgId = 5;
 
 		replacer(listener.gameObject, "title_text_cn", adsRemoved);
 		KittyGripping gripping = ui("KittyGripping", canvas).AddComponent<KittyGripping>();
@@ -472,17 +472,12 @@ public static class Scenes {
 		legacy<ShareButton>(legacyUI);
 		legacy<LeaderboardButton>(legacyUI).forTitle = false;
 		legacy<GUIButton>(legacyUI).isAdsTrigger = true;
-		GameObject countDown = obj("ContinueCountDown", legacyUI, typeof(ContinueCountDown));
-		ContinueCountDown legacyTimer = countDown.GetComponent<ContinueCountDown>();
-		legacyTimer.indicators = timer.indicators;
-		legacyTimer.continueBtn = legacy<ContinueButton>(countDown);
-		legacyTimer.continueBtn.timer = legacyTimer;
-		legacy<SkipContinueButton>(countDown).timer = legacyTimer;
-		DlgOkButton ok = legacy<DlgOkButton>(legacyUI);
+		// The dialog that holds and closes it: nobody opens it, so it starts closed like the others.
+		ConfirmDialog parentDlg = ui("parentDlg", canvas).AddComponent<ConfirmDialog>();
+		parentDlg.outPos = new Vector3(0, 2, 0);
+		DlgOkButton ok = legacy<DlgOkButton>(parentDlg.gameObject);
 		ok.dlgId = 1;
-		// The dialog that it closes: nobody opens it, so it starts closed like the others.
-		ok.parentDlg = ui("parentDlg", canvas).AddComponent<ConfirmDialog>();
-		ok.parentDlg.outPos = new Vector3(0, 2, 0);
+		ok.parentDlg = parentDlg;
 		legacy<ToggleSardinePanelButton>(legacyUI).panelRef = sardinePanel;
 		legacy<SardinePanelOKButton>(sardinePanel);
 		legacy<SelectSardineButton>(sardinePanel).sardinePanelGroup = group;

@@ -63,7 +63,8 @@ static class Round {
 
 	/// <summary>Starts a session from the title screen and lands the kitty.</summary>
 	public static Player start(Player player) {
-		player.play("click startBtn", "wait 0.5");
+		// The session's dialogs have started closed by the time it is first shown.
+		Assert.DoesNotContain("[dialog", player.play("click startBtn", "wait 0.5"));
 		return touchDown(player);
 	}
 

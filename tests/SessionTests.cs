@@ -97,10 +97,17 @@ public class ContinueTests {
 	[Fact]
 	public void SpendingASardineContinuesTheRound() {
 		Player player = fallen(3, ("continueUsed", 2));
-		player.play("click continueBtn", "wait 3");
+		player.play("click continueBtn");
+		runsOn(player);
 		Assert.Equal(2, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(3, PlayerPrefs.GetInt("continueUsed"));
+	}
+
+	// The kitty lands again and keeps running past the end of the dialog's countdown.
+	static void runsOn(Player player) {
+		player.play("wait 2.6", "touch Kitty Cake(Clone)", "wait 3");
 		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
+		Assert.Equal(0, PlayerPrefs.GetInt("failCount"));
 		Assert.NotNull(GameObject.Find("Kitty"));
 	}
 
@@ -108,10 +115,9 @@ public class ContinueTests {
 	public void WithNoSardinesAnAdPaysForTheContinue() {
 		Player player = fallen(0);
 		Assert.Contains("[dialog noSardineDlg]", player.play("click continueBtn"));
-		player.play("click noSardineDlgWatchAd", "wait 3");
+		player.play("click noSardineDlgWatchAd");
+		runsOn(player);
 		Assert.Equal(0, PlayerPrefs.GetInt("sardine"));
-		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
-		Assert.NotNull(GameObject.Find("Kitty"));
 	}
 
 	[Fact]

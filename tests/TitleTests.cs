@@ -190,8 +190,11 @@ public class SettingsTests {
 		Assert.Contains("onPrevCredit", screen);
 		string output = Play.printed(() => player.play("click onOpenURL"));
 		Assert.Contains("[open url] https://", output);
-		Assert.Contains("[dialog quitConfirmDlg]", player.play("click onQuitGame"));
-		player.play("click quitConfirmDlgOK");
+		Assert.DoesNotContain("DlgConfirmButton", player.play("show"));
+		Assert.Contains("DlgCancelButton", player.play("click onQuitGame"));
+		Assert.DoesNotContain("[dialog quitConfirmDlg]", player.play("click DlgCancelButton"));
+		Assert.False(Application.quitRequested);
+		player.play("click onQuitGame", "click DlgConfirmButton");
 		Assert.True(Application.quitRequested);
 	}
 

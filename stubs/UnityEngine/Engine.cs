@@ -130,6 +130,8 @@ namespace UnityEngine {
 			Input.endFrame();
 			if(pendingLevel >= 0) {
 				loadLevel(pendingLevel);
+				// A loaded scene's objects start before it is first drawn.
+				runStarts();
 			}
 		}
 
