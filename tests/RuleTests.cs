@@ -15,9 +15,10 @@ public class XmlParserRules {
 	}
 
 	[Fact]
-	public void ACompactRootSwallowsItsFirstEntry() {
+	public void ACompactRootKeepsItsFirstEntry() {
 		XNode root = XmlParser.parse("<kitties><kitty><name>Choco</name></kitty><kitty><name>Vanilla</name></kitty></kitties>", "kitties");
-		Assert.Equal("name", root.children[0].name);
+		Assert.Equal(2, root.children.Count);
+		Assert.Equal("Choco", root.children[0].children[0].content);
 	}
 
 	[Fact]
@@ -64,10 +65,12 @@ public class PropertyRules {
 public class PoolRules {
 	[Fact]
 	public void SardinesNeverGoBelowZeroAndAreSavedAtOnce() {
-		Game.start(1, 0.0f, ("sardine", 5));
+		Game.start(0, 0.0f, ("sardine", 5), ("version", 10404));
 		SardinePool pool = PersistentSingleton<SardinePool>.Instance;
-		Assert.Equal(5, pool.Count);
-		pool.consume(7);
+		// The saved count is read before the first change.
+		pool.grant(2);
+		Assert.Equal(7, PlayerPrefs.GetInt("sardine"));
+		pool.consume(9);
 		Assert.Equal(0, PlayerPrefs.GetInt("sardine"));
 		pool.grant(3);
 		Assert.Equal(3, PlayerPrefs.GetInt("sardine"));

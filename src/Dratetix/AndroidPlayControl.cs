@@ -177,7 +177,7 @@ namespace Dratetix
 					MainLogic.Events.trigger(EventName.AchievementsLoaded, this, this);
 				}
 			}
-			else
+			else if (TitleControl.Events != null)
 			{
 				TitleControl.Events.trigger(EventName.PlayServiceInitialized, this, false);
 			}

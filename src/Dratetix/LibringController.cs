@@ -192,16 +192,15 @@ namespace Dratetix
         WWW peek = _requestQueue.Peek();
         if(peek.isDone)
         {
-          _requestQueue.Dequeue();
+          _requestQueue.Dequeue().Dispose();
         }
       }
     }
 
     /// <summary>
-    /// Unity never calls a method named Destroy itself, so this cleanup runs only if it is called
-    /// by hand.
+    /// Disposes the requests still in flight when the controller is destroyed.
     /// </summary>
-    void Destroy()
+    void OnDestroy()
     {
       while(_requestQueue.Count > 0)
       {

@@ -130,13 +130,14 @@ namespace Dratetix {
 				
 				float pick = UnityEngine.Random.Range(0.0f, 1.0f);
 				
-				// Random.Range with floats can return exactly 1.0, which falls past the last
-				// half-open slice, so the method then returns default(T).
+				// Random.Range with floats can return exactly 1.0, and rounding can leave the last
+				// slice short of 1.0; a pick past every slice takes the last one.
 				foreach (PickEntry entry in pickTable) {
 					if (pick >= entry.lower && pick < entry.higher) {
 						return entry.obj;
 					}
 				}			
+				return pickTable[pickTable.Count - 1].obj;
 			} 
 			
 			return default(T);

@@ -120,10 +120,11 @@ namespace Dratetix {
 		}
 		
 		private void nextRange() {
-			// Wraps to the first section after the last one.
+			// Wraps to the first section after the last one, and the music back to its begin time.
 			range++;
 			if (range >= ranges.Count) {
 				range = 0;
+				music.time = ranges[range].begin;
 			}
 		}
 		

@@ -36,16 +36,17 @@ namespace Dratetix {
 		}
 		
 		/// <summary>
-		/// grant and consume do not call initialize, so using them before Count would overwrite the
-		/// saved value.
+		/// grant and consume read the saved value first, as Count does.
 		/// </summary>
 		public int grant(int count) {
+			initialize();
 			sardine += count;
 			this.writeLocal();
 			return sardine;
 		}
 		
 		public int consume(int count) {
+			initialize();
 			sardine -= count;
 			// The balance is floored at zero and never goes negative.
 			if (sardine < 0) {

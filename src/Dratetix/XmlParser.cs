@@ -27,7 +27,7 @@ namespace Dratetix {
 		public XmlParser() {}
 
 		/// <summary>
-		/// The reader must start on the rootName element or ReadStartElement throws. Attributes are
+		/// The reader must start on the rootName element or an XmlException is thrown. Attributes are
 		/// ignored throughout.
 		/// </summary>
 		public static XNode parse(string xmlDoc, string rootName) {
@@ -37,7 +37,10 @@ namespace Dratetix {
 			settings.XmlResolver = null;
 			
 			using (XmlReader reader = XmlReader.Create(new StringReader(xmlDoc), settings)) {
-				reader.ReadStartElement(rootName);
+				// Stays on the root's start tag, so parseSubtree's first read reaches its first child.
+				if (!reader.IsStartElement(rootName)) {
+					throw new XmlException(rootName + " expected as the root element");
+				}
 				return parseSubtree(reader, rootName);
 			}
 		}
