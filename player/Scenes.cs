@@ -197,6 +197,9 @@ public static class Scenes {
 		kittySwitch.leftModel = kittySwitch.leftVisual.gameObject;
 		kittySwitch.rightModel = kittySwitch.rightVisual.gameObject;
 		GameObject accessoryKitty = obj("accessoryKitty", null, typeof(Rigidbody), typeof(AccessoryKitty));
+		accessoryKitty.GetComponent<Rigidbody>().isKinematic = true;
+		// What the hat screen's kitty lands on once dropped.
+		obj("floor", null, typeof(BoxCollider)).transform.position = new Vector3(0, -1, 0);
 		kittySwitch.accessoryVisual = visual("accessoryVisual", accessoryKitty);
 		obj("cameraTransition", null, typeof(CameraTransition));
 
@@ -346,11 +349,13 @@ public static class Scenes {
 	// ---------------------------------------------------------------- session (scene 1)
 
 	static void session() {
+		// MainLogic wakes first, as the project's script order has it: the camera registers on its
+		// events in its own Awake.
+		MainLogic logic = add<MainLogic>("MainLogic", null);
 		Camera cam = camera();
 		GameObject pivot = obj("cameraPivot", null);
 		cam.transform.SetParent(pivot.transform, false);
 		cam.gameObject.AddComponent<CameraControl>().pivotTr = pivot.transform;
-		MainLogic logic = add<MainLogic>("MainLogic", null);
 		logic.config = config();
 		logic.cakePrefab = cake();
 		logic.fruitPrefab = fruit();

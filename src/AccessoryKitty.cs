@@ -9,15 +9,17 @@ public class AccessoryKitty : MonoBehaviour
 	
 	void OnCollisionEnter(Collision other)
 	{
-		// Set on any contact.
+		// The first contact after a release is the landing, reported on the title screen's event hub.
+		if( !landed )
+			TitleControl.Events.trigger( EventName.KittyLanded, this, null );
 		landed = true;
 	}
 	
 	public void drop()
 	{
 		rigidbody.isKinematic = false;
-		// Uses the title screen's event hub to report landing at the moment of release.
-		TitleControl.Events.trigger( EventName.KittyLanded, this, null );
+		landed = false;
+		TitleControl.Events.trigger( EventName.KittyFall, this, null );
 	}
 	
 	public void reset()

@@ -26,6 +26,8 @@ public class CameraControl : MonoBehaviour {
     
     private Vector3 pivotPos, originPos, jumpStart, jumpOver;
 
+    private State tiltFrom;
+
     public void panTo(Vector3 target, float time)
     {
         // Starts from the live pivot position, so a call mid-pan continues smoothly; nothing moves
@@ -57,6 +59,8 @@ public class CameraControl : MonoBehaviour {
 		bounds = new Rect(-1.5f, -1.5f, 3, 3);
         pivotTr.position = pivotPos;
         transform.localPosition = originPos;
+        currentZoom = 0;
+        zoomAnim = new ParamAnimation<float>(0, 1, 1, new LinearFloatAnimator());
         state = State.InPosition;
     }
 
@@ -137,9 +141,9 @@ public class CameraControl : MonoBehaviour {
                 if (jumpAnim.Completed)
                 {
                     // Snaps back to the start exactly, since the curve may not land precisely on
-                    // its first value.
+                    // its first value, then finishes the move or zoom that the jump interrupted.
                     transform.localPosition = jumpStart;
-                    state = State.InPosition;
+                    state = tiltFrom;
                 }
                 break;
         }
@@ -184,6 +188,8 @@ public class CameraControl : MonoBehaviour {
         jumpOver = jumpStart + Vector3.up * jumpHeight;
 
         jumpAnim.reset(jumpStart, jumpOver, t);
+        if (state != State.Tilting)
+            tiltFrom = state;
         state = State.Tilting;
     }
 

@@ -41,11 +41,11 @@ public class GooglePlayButton : GUIButton {
 
 	void onConnectResult( object sender, object args )
 	{
-		// toConnect is never changed here, so a click always connects unless a subclass sets it.
 		waitingForResult = false;
 
-		// args must be a boxed bool; true means connected, so the icon switches to the disconnect
-		// action.
+		// args must be a boxed bool; true means connected, so the icon and the next click switch to
+		// the disconnect action.
+		toConnect = !(bool)args;
 		if( (bool)args )
 		{
 			guiTexture.texture = icons[ICON_IDX_DISCONNECT];
@@ -59,6 +59,7 @@ public class GooglePlayButton : GUIButton {
 	void onDisconnected( object sender, object args )
 	{
 		waitingForResult = false;
+		toConnect = true;
 		guiTexture.texture = icons[ICON_IDX_CONNECT];
 	}
 }

@@ -85,7 +85,7 @@ public class KittyCondition : MonoBehaviour
         {
             lockedGroup.SetActive(true);
             // A condition holding '@' carries a target count, as in "(@ 50)". The count begins two
-            // characters after '@' and ends before ')'.
+            // characters after '@' and ends before ')'; the whole bracket is replaced.
             int atIndex = desc.condition.IndexOf('@');
             if(atIndex >= 0)
             {
@@ -102,11 +102,11 @@ public class KittyCondition : MonoBehaviour
                     {
                         // desc is changed in place, so the '@' marker is gone once it has been
                         // replaced. Later switches to this kitty keep the text already shown.
-                        desc.condition = desc.condition.Replace(desc.condition.Substring(atIndex, endIndex - atIndex + 1), (targetCount - progress).ToString() + (chinese ? string.Empty : " more"));
+                        desc.condition = desc.condition.Replace(desc.condition.Substring(atIndex - 1, endIndex - atIndex + 2), (targetCount - progress).ToString() + (chinese ? string.Empty : " more"));
                     }
                     else
                     {
-                        desc.condition = desc.condition.Replace(desc.condition.Substring(atIndex, endIndex - atIndex + 1), targetCount.ToString());
+                        desc.condition = desc.condition.Replace(desc.condition.Substring(atIndex - 1, endIndex - atIndex + 2), targetCount.ToString());
                     }
                 }
             }

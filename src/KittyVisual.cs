@@ -55,8 +55,7 @@ public class KittyVisual : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The old hat goes back to the cache only when a new one was fetched. If the fetch is null,
-	/// the reference is cleared but the old hat is not returned.
+	/// The old hat goes back to the cache, whether or not a new one was fetched.
 	/// </summary>
 	public void setAccessory(int id)
 	{
@@ -69,7 +68,7 @@ public class KittyVisual : MonoBehaviour {
 		}
 		else
 		{
-			currentAccessory = null;
+			clearAccessories(null, null);
 		}
 	}
 

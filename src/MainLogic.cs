@@ -500,7 +500,7 @@ public class MainLogic : MonoBehaviour
     public static MainLogic getInstance()
     {
         // Lazily finds or creates the MainLogic object. AddComponent runs Awake, which assigns
-        // instance and initializes it; initialize is then called again here on the same component.
+        // instance and initializes it; a found object is initialized here unless its Awake has run.
         if (instance == null)
         {
             GameObject gameObj = GameObject.Find(GAMEOBJECT_NAME);
@@ -512,7 +512,8 @@ public class MainLogic : MonoBehaviour
             }
             // this goes for the case when the instance is found
             instance = gameObj.GetComponent<MainLogic>();
-            instance.initialize();
+            if (!instance.initialized)
+                instance.initialize();
         }
         return instance;
     }
@@ -1366,9 +1367,9 @@ public class MainLogic : MonoBehaviour
 
     private void cmdFadeOutToTitle(object args)
     {
-        // Paused play has time scale 0, which would freeze the Time.deltaTime-driven fade, so the
-        // game is resumed first.
-        if (state == GameState.Paused)
+        // Paused play, for the menu or a tutorial, has time scale 0, which would freeze the
+        // Time.deltaTime-driven fade, so the game is resumed first.
+        if (state == GameState.Paused || state == GameState.PausedForTutorial)
         {
             cmdResume(null);
             PersistentSingleton<GoogleAnalyticsController>.Instance.sendEvent("UI", "PauseMenu", "backToTitle");

@@ -136,8 +136,8 @@ public class NeoKitty : MonoBehaviour {
 			break;
 		case State.Transition:
 			// Kinematic move straight toward endPoint, which is not limited by the rigidbody
-			// constraints.
-			transform.Translate(transitDirect * transitSpeed * Time.deltaTime, Space.World);
+			// constraints; a step never goes past it.
+			transform.Translate(transitDirect * Mathf.Min(transitSpeed * Time.deltaTime, Vector3.Distance(transform.position, endPoint)), Space.World);
 			// Within 0.5 units the kitty snaps to endPoint, one unit up, and physics resumes so it
 			// can drop onto the next cake.
 			if(Vector3.Distance(transform.position, endPoint) < 0.5f){

@@ -144,7 +144,7 @@ public class SardineDisplay : MonoBehaviour
     {
         int iCurSar =PersistentSingleton<SardinePool>.Instance.Count;
         // Only gains above 10 are animated. Smaller changes and all decreases jump straight to the
-        // new value.
+        // new value and end a running count-up.
         if(iCurSar - currentSardine > 10)
         {
             updatingSardine = true;
@@ -152,6 +152,7 @@ public class SardineDisplay : MonoBehaviour
         }
         else
         {
+            updatingSardine = false;
             setCount((int)iCurSar);
             currentSardine = iCurSar;
         }

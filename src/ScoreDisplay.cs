@@ -120,17 +120,18 @@ public class ScoreDisplay : MonoBehaviour
         // round gain from args, which must be a boxed float.
         if((bool)sender)
         {
-            // A commit that arrives during an animation is ignored, and the pending increment is
-            // kept for the next commit.
-            if(updatingScore == false)
+            // A commit that arrives during an animation first brings that animation to its end, so
+            // no increment is lost.
+            if(updatingScore)
             {
-                scoreAnim.reset(currentScore, currentScore + scoreIncrement, animTime);
-                currentRoundScore = 0f;
-                roundScoreText.text = "0";
-                roundScoreText.gameObject.SetActive(false);
-                scoreIncrement = 0;
-                updatingScore = true;
+                currentScore = scoreAnim.progress(animTime);
             }
+            scoreAnim.reset(currentScore, currentScore + scoreIncrement, animTime);
+            currentRoundScore = 0f;
+            roundScoreText.text = "0";
+            roundScoreText.gameObject.SetActive(false);
+            scoreIncrement = 0;
+            updatingScore = true;
         }
         else
         {

@@ -96,7 +96,7 @@ public class TestDriver : MonoBehaviour
 					pressed = false;
 					MainLogic.getInstance().execute(Command.KittyJump, null);
 				}
-				else if (Input.GetMouseButtonUp(0))
+				else if (pressed && Input.GetMouseButtonUp(0))
 				{
 					pressed = false;
 					MainLogic.getInstance().execute(Command.BeginKittySlide, null);

@@ -140,8 +140,8 @@ public class TitleControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Lazily finds or creates the "TitleControl" GameObject and initializes it when nothing has
-    /// registered yet; a scene object that has run Awake is returned as is.
+    /// Lazily finds or creates the "TitleControl" GameObject and initializes it unless its Awake
+    /// already has; a scene object that has run Awake is returned as is.
     /// </summary>
     public static TitleControl getInstance()
     {
@@ -155,7 +155,8 @@ public class TitleControl : MonoBehaviour
                 go.AddComponent<TitleControl>();
             }
             instance = go.GetComponent<TitleControl>();
-            instance.initialize();
+            if (instance.eventMngr == null)
+                instance.initialize();
         }
         return instance;
     }
@@ -174,7 +175,7 @@ public class TitleControl : MonoBehaviour
 
         // Awake claims the singleton only if getInstance has not already initialized this
         // component, so initialize never runs twice on one object.
-        if (!this.initialized)
+        if (this.eventMngr == null)
         {
             instance = this;
             this.initialize();

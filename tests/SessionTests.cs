@@ -14,6 +14,12 @@ public class SessionTests {
 		Assert.Contains("scoreText: 10", screen);
 		Assert.Equal(GameState.Running, MainLogic.getInstance().state);
 		Assert.True(GameObject.Find("Kitty").transform.position.magnitude > 10);
+		// After a longer run the kitty stops elsewhere in the box, and its move to the next course
+		// still ends on that course.
+		player = Round.land(lessonsDone);
+		player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.8", "release", "wait 0.2", "enter Kitty backTrigger");
+		player.play("wait 2", "touch Kitty Cake(Clone)", "wait 0.5");
+		Assert.Equal(NeoKitty.State.Standing, GameObject.Find("Kitty").GetComponent<NeoKitty>().state);
 	}
 
 	[Fact]
@@ -60,6 +66,11 @@ public class SessionMenuTests {
 		player.play("click PauseButton", "click buttonMenuClicked", "wait 1");
 		Assert.Equal(0, Application.loadedLevel);
 		player.play("wait 3", "click startBtn", "wait 1", "key escape", "wait 1");
+		Assert.Equal(0, Application.loadedLevel);
+		// Also while the game waits on a lesson.
+		player = Round.land(("version", 10404));
+		Assert.Equal(GameState.PausedForTutorial, MainLogic.getInstance().state);
+		player.play("key escape", "wait 1");
 		Assert.Equal(0, Application.loadedLevel);
 	}
 
@@ -221,11 +232,13 @@ public class SessionFixTests {
 	[Fact]
 	public void RestartPutsTheCameraBackAfterTheGameOverPullBack() {
 		Player player = Round.land(lessonsDone, ("version", 10404));
-		Vector3 origin = new Vector3(0, 5, -10);
-		player.play("leave Kitty Cake(Clone)", "wait 3", "click skipBtn", "wait 2");
-		Assert.NotEqual(origin, Camera.main.transform.localPosition);
-		player.play("click buttonRestartClicked", "wait 0.5");
-		Assert.InRange(Vector3.Distance(origin, Camera.main.transform.localPosition), 0.0f, 0.01f);
+		player.play("wait 2");
+		Vector3 framed = Camera.main.transform.localPosition;
+		player.play("leave Kitty Cake(Clone)", "wait 3", "click skipBtn", "wait 6");
+		Assert.True(Camera.main.transform.localPosition.z < framed.z - 1.0f);
+		// The new round's first course is as long as the last one's, so it is framed the same.
+		player.play("click buttonRestartClicked", "wait 3");
+		Assert.InRange(Vector3.Distance(framed, Camera.main.transform.localPosition), 0.0f, 0.01f);
 	}
 
 	[Fact]
@@ -256,6 +269,14 @@ public class PickupTests {
 		Player player = Round.land(("TutorialFlags", 0), ("version", 10404));
 		player.play("wait 1.5", "touch Box(Clone) Cake(Clone)", "press", "wait 0.4", "drag 0 60", "wait 0.2");
 		Assert.True(GameObject.Find("Kitty").transform.position.y > 0.5f);
+		Transform pivot = Camera.main.transform.parent;
+		Vector3 target = pivot.position;
+		// A jump while the camera still moves to the first course: it finishes the move after.
+		player = Round.land(("TutorialFlags", 0), ("version", 10404));
+		pivot = Camera.main.transform.parent;
+		Assert.NotEqual(target, pivot.position);
+		player.play("press", "wait 0.1", "drag 0 60", "wait 2");
+		Assert.InRange(Vector3.Distance(target, pivot.position), 0.0f, 0.01f);
 	}
 
 	[Fact]

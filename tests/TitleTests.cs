@@ -90,7 +90,13 @@ public class HatTests {
 	[Fact]
 	public void BrowsingHatsShowsNamesAndPricesAndCancelKeepsTheHat() {
 		Player player = Game.start(0);
+		int landings = 0;
+		TitleControl.Events.register(Dratetix.EventName.KittyLanded, (sender, args) => landings++);
 		string screen = toHats(player);
+		// The dropped kitty lands when it reaches the floor, not when it is let go.
+		Assert.Equal(0, landings);
+		player.play("touch accessoryKitty floor");
+		Assert.Equal(1, landings);
 		Assert.Contains("hatName: Bow", screen);
 		Assert.Contains("onConfirmAccessory", screen);
 		screen = player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
@@ -138,6 +144,12 @@ public class ShopTests {
 		player.play("click toggleSardinePanel", "click selectSardine3", "click purchaseSardine", "wait 1");
 		Assert.Equal(1525, PlayerPrefs.GetInt("sardine"));
 		Assert.Equal(0, PlayerPrefs.GetInt("product_sardine_tier_3"));
+		// A cat bought as the count-up of a pack ends leaves the count at what is left.
+		player = Game.start(0, ("version", 10404));
+		player.play("click onNextKitty", "wait 1", "click onNextKitty", "wait 1");
+		AndroidInAppPurchaseManager.markPaid("product_sardine_tier_3");
+		player.play("click toggleSardinePanel", "click selectSardine3", "click purchaseSardine", "wait 0.37", "click closeSardinePanel");
+		Assert.Contains("count: 1,350", player.play("click onPurchaseKitty", "click spendSardineConfirmOK", "wait 1"));
 	}
 
 	[Fact]
