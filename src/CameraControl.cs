@@ -60,7 +60,8 @@ public class CameraControl : MonoBehaviour {
         pivotTr.position = pivotPos;
         transform.localPosition = originPos;
         currentZoom = 0;
-        zoomAnim = new ParamAnimation<float>(0, 1, 1, new LinearFloatAnimator());
+        zoomAnim.reset(0, 0, 1);
+        zoomAnim.setTime(0);
         state = State.InPosition;
     }
 
